@@ -1,0 +1,73 @@
+using System;
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Globalization;
+using System.Threading;
+using Microsoft.Win32;
+using Microsoft.CSharp;
+using System.CodeDom.Compiler;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Newtonsoft.Json;
+using System.Runtime.InteropServices;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using Act.Outlook.Service.Shared;
+using Act.Outlook.Service.Web.Shared;
+using Act.Outlook.Service.Web.Format;
+using Act.Outlook.Service.Web.Service;
+using Act.Shared.Encryption;
+using System.Web.Services.Protocols; 
+using Act.Shared.Localization;
+using Act.Security.Cryptography;
+
+namespace RallaRix
+{
+    [ClassInterface(ClassInterfaceType.None)]
+    [Guid("89D770AF-CD2D-4b1f-A795-78DEA4420041")]
+    [ComVisible(true)]    
+    public class WebAddressBook : MarshalByRefObject , IWebAddressBook
+    {
+        public WebAddressBook()
+        {
+            
+        }
+
+
+        #region IWebAddressBook 成员
+
+        /// <summary>
+        /// hParent is not used, so the dialog has no owner window.
+        /// </summary>
+        bool IWebAddressBook.ShowConfigDlg(long hParent, ref string[] databasePaths, ref string[] usernames, ref string[] passwords)
+        {
+            try
+            {
+                try
+                {
+                    ComponentResourceManager resources = new ComponentResourceManager(this.GetType());
+                    // The thread culture is set before the form is built so its resources load in
+                    // the installed language. A failure here is only logged and the dialog still
+                    // opens in the current culture.
+                    System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo(resources.GetInstalledCulture());
+                    System.Threading.Thread.CurrentThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                }
+                catch (Exception ex00)
+                {
+                    OutlookHelper.LogException(ex00);
+                }
+                ABConfigWeb formABConfigWeb = new ABConfigWeb(ref databasePaths, ref usernames, ref passwords);
+                // Modal and blocking until closed. The form receives the arrays by ref.
+                formABConfigWeb.ShowDialog();
+            }
+            catch (Exception)
+            {
+            }
+            // Returns true on every path, including when the culture lookup or the dialog throws,
+            // so the caller cannot use the result to tell whether the dialog was shown.
+            return true;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace Act.Outlook.Service
+{
+	/// <summary>
+	/// Kind of history entry a queued message produces.
+	/// </summary>
+	public enum OutlookHistoryType
+	{
+		EmailSent,
+		EmailAttachment,
+		EmailAutoAttached
+	}
+}

@@ -1,0 +1,7 @@
+namespace Act.Outlook.Service.Interfaces
+{
+	public interface ILoggingService
+	{
+		void LogMessage(ILogInfo logInfo);
+	}
+}
