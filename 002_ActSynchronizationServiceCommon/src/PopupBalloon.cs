@@ -5,7 +5,6 @@ using Act.Shared.Windows.Forms;
 using Act.Shared.Diagnostics;
 using Act.Shared.Utilities;
 using Act.Shared.Win32;
-using Act.Framework.Synchronization;
 using Act.Framework.Synchronization.Utils;
 using Act.UI.Updater;
 

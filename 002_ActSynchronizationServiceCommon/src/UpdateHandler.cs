@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using Act.Shared;
 using Act.Shared.Utilities;
 using Act.Shared.Win32;
-using Act.Framework.Synchronization;
 using Act.Framework.Synchronization.Utils;
 using Act.UI.Updater;
 
