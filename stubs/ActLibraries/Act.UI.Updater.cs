@@ -18,6 +18,15 @@ namespace Act.UI.Updater
 
         private Timer pollTimer;
 
+        // Read when the updater is first used: under Mono the web services client swaps the
+        // configuration system on its first call, and app settings read later come back empty.
+        private static readonly string updateServiceUrl;
+
+        static ActUpdater()
+        {
+            updateServiceUrl = ConfigurationManager.AppSettings["UpdateServiceUrl"] ?? "http://127.0.0.1:8731/UpdateService.asmx";
+        }
+
         public ActUpdater(IContainer container)
         {
             container?.Add(this);
@@ -32,7 +41,7 @@ namespace Act.UI.Updater
         /// <summary>The update service's address: the UpdateServiceUrl app setting, else this machine.</summary>
         public static Uri GetUpdateUrl()
         {
-            return new Uri(ConfigurationManager.AppSettings["UpdateServiceUrl"] ?? "http://127.0.0.1:8731/UpdateService.asmx");
+            return new Uri(updateServiceUrl);
         }
 
         public void BeginInit()
