@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 
 using Act.Outlook.Service.Web;
 using Act.Framework.Interop;
+using OutlookHistoryService = Act.Outlook.Service.Web.OutlookHistoryService;
 
 namespace RallaRix
 {
@@ -63,7 +64,7 @@ namespace RallaRix
         {
             try
             {
-                OutlookHelper outlookHelper = new OutlookHelper();
+                WebServiceHelper outlookHelper = new WebServiceHelper();
 
                 list = outlookHelper.GetAddressBookContacts(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName));
 
@@ -115,7 +116,7 @@ namespace RallaRix
         /// </summary>
         void IActContactManager.QueryContaining(string target)
         {
-            OutlookHelper outlookHelper = new OutlookHelper();
+            WebServiceHelper outlookHelper = new WebServiceHelper();
             
             list = outlookHelper.QueryContaining(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName), target);
         }

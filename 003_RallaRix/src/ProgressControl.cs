@@ -1,6 +1,7 @@
 using Act.Outlook.Service.Interfaces;
 using RallaRix.Dialogs;
-using RallaRix.OutlookHistoryService;
+using Act.Outlook.Service.Web;
+using Act.Outlook.Service.Web.OutlookHistoryService;
 using RallaRix.Resources;
 using System;
 using System.Collections.Generic;
@@ -104,7 +105,7 @@ namespace RallaRix
             {
                 try
                 {
-                    OutlookHelper helper = new OutlookHelper();
+                    WebServiceHelper helper = new WebServiceHelper();
                     // Dupes stays null until the worker reaches this point.
                     m_dupeList = new List<Act.Outlook.Service.Interfaces.RecipientInfo>();
 

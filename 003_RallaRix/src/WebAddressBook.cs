@@ -6,17 +6,9 @@ using System.Threading;
 using Microsoft.Win32;
 using Microsoft.CSharp;
 using System.CodeDom.Compiler;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using Newtonsoft.Json;
 using System.Runtime.InteropServices;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 using Act.Outlook.Service.Shared;
-using Act.Outlook.Service.Web.Shared;
-using Act.Outlook.Service.Web.Format;
-using Act.Outlook.Service.Web.Service;
-using Act.Shared.Encryption;
+using Act.Outlook.Service.Web;
 using System.Web.Services.Protocols; 
 using Act.Shared.Localization;
 using Act.Security.Cryptography;
@@ -54,7 +46,7 @@ namespace RallaRix
                 }
                 catch (Exception ex00)
                 {
-                    OutlookHelper.LogException(ex00);
+                    WebServiceHelper.LogException(ex00);
                 }
                 ABConfigWeb formABConfigWeb = new ABConfigWeb(ref databasePaths, ref usernames, ref passwords);
                 // Modal and blocking until closed. The form receives the arrays by ref.

@@ -112,7 +112,7 @@ namespace RallaRix
                     {
                         if (databaseInfo != null)
                         {
-                            OutlookHelper helper = new OutlookHelper();
+                            WebServiceHelper helper = new WebServiceHelper();
 
                             if (helper.TestLogon(databaseInfo))
                             {
@@ -141,7 +141,7 @@ namespace RallaRix
                 {
                     // This path handles a PAD file seen for the first time, so the test is always
                     // run and the entry is added.
-                    OutlookHelper helper = new OutlookHelper();
+                    WebServiceHelper helper = new WebServiceHelper();
                     if (databaseInfo != null)
                     {
                         if (helper.TestLogon(databaseInfo))
@@ -172,7 +172,7 @@ namespace RallaRix
                 // retrying.
                 if (IsDebug)
                 {
-                    OutlookHelper.LogException(ex);
+                    WebServiceHelper.LogException(ex);
                 }
 
                 this.loggedOn = false;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using Act.Outlook.Service.Interfaces;
 using Act.Outlook.Service.Shared;
-using Act.Outlook.Service.WebServices.DataTypes;
 using Act.Outlook.Service.Web.OutlookHistoryService;
 using Act.Security.Cryptography;
 
@@ -21,6 +20,14 @@ namespace Act.Outlook.Service.Web
     {
         IServiceProvider services;
         DRADEVANHistoryService webService;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="WebServiceHelper"/> class with the process's services.
+        /// </summary>
+        public WebServiceHelper()
+            : this(Services.GetServiceProvider())
+        {
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="WebServiceHelper"/> class.
@@ -49,7 +56,7 @@ namespace Act.Outlook.Service.Web
                 databaseInfo.UserName,
                 databaseInfo.Password,
                 databaseInfo.DefaultDatabase.ToString());
-            Security security;
+            Act.Security.Cryptography.Security security;
             DebugHelper.InitDebugSession(out security);
             return security.EncryptToString(dbInfo);
         }
@@ -146,9 +153,9 @@ namespace Act.Outlook.Service.Web
             return agentId;
         }
 
-        private void LogException(Exception se)
+        public static void LogException(Exception se)
         {
-            LogException(se, true);
+            new WebServiceHelper().LogException(se, true);
         }
 
         /// <summary>
@@ -184,6 +191,22 @@ namespace Act.Outlook.Service.Web
                 }
                 catch { }
             }
+        }
+
+        /// <summary>
+        /// Gets the contacts of the address book from the web service.
+        /// </summary>
+        public OutlookContact[] GetAddressBookContacts(WebDatabaseInfo databaseInfo)
+        {
+            return GetWebService(databaseInfo).GetAddressBookContacts(GetDBInfoStringEncrypted(databaseInfo));
+        }
+
+        /// <summary>
+        /// Gets the contacts of the address book that contain the target text.
+        /// </summary>
+        public OutlookContact[] QueryContaining(WebDatabaseInfo databaseInfo, string target)
+        {
+            return GetWebService(databaseInfo).QueryContaining(GetDBInfoStringEncrypted(databaseInfo), target);
         }
 
         /// <summary>

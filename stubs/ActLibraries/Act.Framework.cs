@@ -85,17 +85,22 @@ namespace Act.Framework.Synchronization.Utils
     }
 
     /// <summary>A PAD file: a small XML file naming a database and its host, e.g.
-    /// &lt;PAD&gt;&lt;DatabaseName&gt;Sales&lt;/DatabaseName&gt;&lt;Host&gt;SRV1&lt;/Host&gt;&lt;/PAD&gt;.</summary>
+    /// &lt;PAD&gt;&lt;DatabaseName&gt;Sales&lt;/DatabaseName&gt;&lt;Host&gt;SRV1&lt;/Host&gt;&lt;/PAD&gt;; a web
+    /// database's file also names its web address (Url) and virtual folder (VirtualName).</summary>
     public class PADFile
     {
         public string DatabaseName { get; private set; }
         public string Host { get; private set; }
+        public string Url { get; private set; }
+        public string VirtualName { get; private set; }
 
         public void OpenPAD(string path)
         {
             XElement root = XDocument.Load(path).Root;
             DatabaseName = (string)root.Element("DatabaseName");
             Host = (string)root.Element("Host");
+            Url = (string)root.Element("Url");
+            VirtualName = (string)root.Element("VirtualName");
             if (string.IsNullOrEmpty(DatabaseName) || string.IsNullOrEmpty(Host))
                 throw new InvalidDataException("Not a valid PAD file: " + path);
         }

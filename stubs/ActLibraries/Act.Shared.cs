@@ -69,3 +69,15 @@ namespace Act.Shared.Utilities
         }
     }
 }
+
+namespace Act.Shared.Localization
+{
+    public static class ResourceManagerExtensions
+    {
+        /// <summary>The culture the product is installed in: the machine's UI culture.</summary>
+        public static string GetInstalledCulture(this System.ComponentModel.ComponentResourceManager resources)
+        {
+            return CultureInfo.InstalledUICulture.Name;
+        }
+    }
+}

@@ -36,6 +36,12 @@ namespace StandInServers
             return (string)request.Elements().FirstOrDefault(e => e.Name.LocalName == name);
         }
 
+        /// <summary>Puts the element and all below it in the service's namespace.</summary>
+        private XElement InNamespace(XElement element)
+        {
+            return new XElement(ns + element.Name.LocalName, element.Attributes(), element.Nodes().Select(n => n is XElement e ? InNamespace(e) : n));
+        }
+
         public void Start()
         {
             listener.Start();
@@ -78,7 +84,7 @@ namespace StandInServers
             {
                 try
                 {
-                    body = new XElement(ns + (operation + "Response"), handler(request).Select(e => new XElement(ns + e.Name.LocalName, e.Attributes(), e.Nodes())));
+                    body = InNamespace(new XElement(operation + "Response", handler(request)));
                 }
                 catch (Exception e)
                 {

@@ -1,0 +1,25 @@
+namespace RallaRix.Resources
+{
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings.
+    /// </summary>
+    internal class Strings
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                    resourceMan = new global::System.Resources.ResourceManager("RallaRix.Resources.Strings", typeof(Strings).Assembly);
+                return resourceMan;
+            }
+        }
+
+        internal static string WebServiceCanNotBeReachedError => ResourceManager.GetString("WebServiceCanNotBeReachedError");
+        internal static string ACTShortName => ResourceManager.GetString("ACTShortName");
+        internal static string ProgressLabel => ResourceManager.GetString("ProgressLabel");
+        internal static string ProgressCaption => ResourceManager.GetString("ProgressCaption");
+    }
+}

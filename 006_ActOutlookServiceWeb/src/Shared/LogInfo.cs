@@ -1,0 +1,21 @@
+using System.Diagnostics;
+
+using Act.Outlook.Service.Interfaces;
+
+namespace Act.Outlook.Service.Shared
+{
+    /// <summary>One log entry: its message, where it came from and its kind.</summary>
+    public class LogInfo : ILogInfo
+    {
+        public LogInfo(string message, string source, EventLogEntryType entryType)
+        {
+            Message = message;
+            Source = source;
+            EntryType = entryType;
+        }
+
+        public string Message { get; }
+        public string Source { get; }
+        public EventLogEntryType EntryType { get; }
+    }
+}
