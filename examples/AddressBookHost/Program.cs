@@ -7,11 +7,14 @@
 //   query TEXT                Contacts.QueryContaining
 //   create NAME=ADDRESS ...   ProgressControl.Run for the recipients, then the dupes dialog
 //   logoff                    IActFramework.LogOff
+//   library                   the web history service library (006) as its callers use it
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Act.Framework.Interop;
 using Act.Outlook.Service.Interfaces;
+using Act.Outlook.Service.Shared;
+using Act.Outlook.Service.Web;
 using RallaRix;
 
 public static class Program
@@ -60,6 +63,15 @@ public static class Program
                     Console.WriteLine("create: {0} recipients, dupes: {1}", task.Count, string.Join(", ", task.Dupes.Select(d => d.DisplayName)));
                     if (task.Dupes.Count > 0)
                         new DupesControl().Display(null, task.Dupes);
+                    break;
+                case "library":
+                    IServiceProvider services = Services.GetServiceProvider();
+                    IConfigurationService config = (IConfigurationService)services.GetService(typeof(IConfigurationService));
+                    Console.WriteLine("library: configured database {0}", config.Database);
+                    Console.WriteLine("library: current information {0}", string.Join(", ", ((IDatabaseInfoService)services.GetService(typeof(IDatabaseInfoService))).CurrentDatabaseInformation.Where(p => p.Key != "password")));
+                    foreach (IDatabaseInfo book in ((IOutlookAddressBookService)services.GetService(typeof(IOutlookAddressBookService))).AddressBooks)
+                        Console.WriteLine("library: address book {0}, logon {1}", book, new WebServiceHelper().TestLogon((WebDatabaseInfo)book));
+                    Console.WriteLine("library: branded text {0}", new WebBrandedImagesService().GetBrandedIconText());
                     break;
                 case "logoff":
                     framework.LogOff();

@@ -13,14 +13,15 @@ using ServiceDialog = Act.Internet.Synchronization.Service.UI.ServiceDialog;
 
 namespace ActTests
 {
-    /// <summary>The sync service program: its window, as Program.Main builds it, with the stand-in update server.</summary>
+    /// <summary>The sync service program: its window, as Program.Main builds it, with the stand-in update server
+    /// at the updater's default address (under Mono the app settings are lost once any web service call has run).</summary>
     public class SyncServiceTests : IDisposable
     {
         // The default path: under Mono the app settings are lost once the web services client has run.
         private static readonly string ConfigFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Act\ACT Data\syncConfigFile.xml";
         private const string ServiceKey = @"Software\ACT\INTSyncService";
         private static readonly string Examples = Path.Combine(Repo.Root, "examples", "sync");
-        private readonly SoapServer server = UpdateServer.Create(18731, Path.Combine(Examples, "updates.xml"));
+        private readonly SoapServer server = UpdateServer.Create(8731, Path.Combine(Examples, "updates.xml"));
         private readonly ServiceDialog dialog;
         private readonly TrayIcon trayIcon;
 
