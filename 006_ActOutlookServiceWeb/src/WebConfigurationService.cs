@@ -121,6 +121,7 @@ namespace Act.Outlook.Service.Web
                     else
                         throw new ConfigurationServiceException(string.Format(Localization.GetText("NullRegistryKeyExceptionMessage"), rootKey, RegistryKey));
                 }
+                OnDefaultDatabaseChanged();
             }
         }
 

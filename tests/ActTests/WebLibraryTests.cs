@@ -30,8 +30,13 @@ namespace ActTests
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ConfigKey))
                 Assert.Equal("Support", key.GetValue("dbName"));
 
+            int changes = 0;
+            EventHandler changed = (s, e) => changes++;
+            Config.DefaultDatabaseChanged += changed;
             Config.Database = new WebDatabaseInfo("SRV1", "Sales", "chris", Config.Database.Password, false, Url, "APFW");
+            Config.DefaultDatabaseChanged -= changed;
             Assert.Equal("Sales", Config.Database.Database);
+            Assert.Equal(1, changes);
 
             Assert.Equal(RecordHistoryOption.RecordHistory, Config.DefaultSendRecordHistoryOption);
             Config.DefaultSendRecordHistoryOption = RecordHistoryOption.DoNotRecordHistory;
