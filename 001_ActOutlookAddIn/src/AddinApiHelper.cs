@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Net.Mime;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 using Act.WebAPI.Repository;
 using Act.WebAPI.Contracts;
 using Act.WebAPI;

@@ -114,3 +114,35 @@ namespace Act.WebAPI.Contracts
         public bool IsCleared { get; set; }
     }
 }
+
+namespace Act.WebAPI.Contracts
+{
+    public class ContactField
+    {
+        public string name { get; set; }
+    }
+
+    public class Preference
+    {
+        public string Key { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class User
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class History
+    {
+        public string Id { get; set; }
+        public string Subject { get; set; }
+        public string Details { get; set; }
+        public DateTime StartTime { get; set; }
+        public bool IsPrivate { get; set; }
+        public bool Received { get; set; }
+        public List<EmbeddedContact> Contacts { get; set; } = new List<EmbeddedContact>();
+        public List<string> Attachments { get; set; } = new List<string>();
+    }
+}

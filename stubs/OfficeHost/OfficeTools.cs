@@ -17,6 +17,17 @@ namespace Microsoft.Office.Tools
     }
 }
 
+namespace Microsoft.Office.Tools.Outlook
+{
+    /// <summary>What the runtime hands the add-in to create its ribbons.</summary>
+    public class Factory
+    {
+        private readonly Ribbon.RibbonFactory ribbonFactory = new Ribbon.RibbonFactory();
+
+        public Ribbon.RibbonFactory GetRibbonFactory() => ribbonFactory;
+    }
+}
+
 namespace Microsoft.Office.Tools.Ribbon
 {
     public delegate void RibbonUIEventHandler(object sender, RibbonUIEventArgs e);
@@ -78,6 +89,7 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public abstract class RibbonControl : Component
     {
+        public string Id => Name;
         public string Name { get; set; }
         public string Label { get; set; }
         public string ScreenTip { get; set; }

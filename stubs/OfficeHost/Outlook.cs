@@ -230,6 +230,7 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         public bool Sent { get; set; }
+        public int Size => (Subject?.Length ?? 0) + (Body?.Length ?? 0) + (HTMLBody?.Length ?? 0);
         public DateTime SentOn { get; set; } = new DateTime(4501, 1, 1);
         public DateTime ReceivedTime { get; set; } = new DateTime(4501, 1, 1);
         public string HTMLBody { get; set; } = string.Empty;
@@ -273,7 +274,10 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class AppointmentItem : OutlookItem
     {
-        internal AppointmentItem(NameSpace session) : base(session) { }
+        internal AppointmentItem(NameSpace session) : base(session)
+        {
+            Recipients = new Recipients(session);
+        }
 
         public DateTime Start { get; set; }
         public DateTime End { get; set; }
@@ -312,7 +316,6 @@ namespace Microsoft.Office.Interop.Outlook
                 ResponseRequested = (bool?)appointment.Attribute("ResponseRequested") ?? false,
                 ResponseStatus = (OlResponseStatus)Enum.Parse(typeof(OlResponseStatus), (string)appointment.Attribute("ResponseStatus") ?? "olResponseNone"),
             };
-            item.Recipients = new Recipients(session);
             if (appointment.Element("Organizer") != null) item.Organizer = AddressEntry.Parse(appointment.Element("Organizer"), session);
             foreach (XElement r in appointment.Elements("Attendee"))
                 item.Recipients.Add(new Recipient(AddressEntry.Parse(r, session), OlMailRecipientType.olTo));
@@ -328,6 +331,14 @@ namespace Microsoft.Office.Interop.Outlook
         public Recipient this[int index] => recipients[index - 1];
         internal void Add(Recipient recipient) => recipients.Add(recipient);
         public IEnumerator GetEnumerator() => recipients.GetEnumerator();
+
+        /// <summary>Adds a recipient by address (To).</summary>
+        public Recipient Add(string address)
+        {
+            Recipient recipient = new Recipient(new AddressEntry { Address = address, Name = address, AddressEntryUserType = OlAddressEntryUserType.olSmtpAddressEntry }, OlMailRecipientType.olTo);
+            recipients.Add(recipient);
+            return recipient;
+        }
     }
 
     public class Recipient

@@ -187,7 +187,7 @@ namespace ActOutlookAddIn.Dialogs
         /// </summary>
         public void Dispose()
         {
-            MailData?.Dispose();
+            ((IDisposable)MailData)?.Dispose();
         }
     }
 }

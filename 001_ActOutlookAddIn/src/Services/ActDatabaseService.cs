@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+
+namespace ActOutlookAddIn.Services
+{
+    public interface IActDatabaseService
+    {
+        event EventHandler ActiveDatabaseChanged;
+        IEnumerable<ActDatabase> Databases { get; }
+        ActDatabase PrimaryDatabase { get; }
+        ActDatabase ActiveDatabase { get; }
+        TaskScheduler Scheduler { get; set; }
+        Dispatcher Dispatcher { get; set; }
+        void Initalize();
+        Task<bool> SetActive(string name);
+    }
+
+    /// <summary>The databases of the configuration: the primary one records e-mail, the active one serves the ribbon.</summary>
+    public class ActDatabaseService : IActDatabaseService
+    {
+        private readonly List<ActDatabase> databases = new List<ActDatabase>();
+
+        public event EventHandler ActiveDatabaseChanged;
+
+        public IEnumerable<ActDatabase> Databases => databases;
+        public ActDatabase PrimaryDatabase => databases.FirstOrDefault(d => d.IsPrimary) ?? databases.FirstOrDefault();
+        public ActDatabase ActiveDatabase { get; private set; }
+        public TaskScheduler Scheduler { get; set; }
+        public Dispatcher Dispatcher { get; set; }
+
+        /// <summary>Reads the configured databases; the primary one starts active.</summary>
+        public void Initalize()
+        {
+            ActDatabaseConfiguration configuration = AddinAPIHelper.ApiConfiguration ?? ActDatabaseConfiguration.Load();
+            AddinAPIHelper.ApiConfiguration = configuration;
+            databases.Clear();
+            databases.AddRange(configuration.Databases.Select(d => new ActDatabase(d, configuration)));
+            ActiveDatabase = PrimaryDatabase;
+        }
+
+        /// <summary>Connects the named database and makes it active; false when it can't connect.</summary>
+        public Task<bool> SetActive(string name)
+        {
+            ActDatabase database = databases.FirstOrDefault(d => d.Name == name);
+            if (database == null)
+                return Task.FromResult(false);
+            bool connected = database.Connect();
+            ActiveDatabase = database;
+            ActiveDatabaseChanged?.Invoke(this, EventArgs.Empty);
+            return Task.FromResult(connected);
+        }
+    }
+}
