@@ -741,7 +741,8 @@ namespace ActOutlookAddIn
 
         public static void _ReleaseComObject(Object o)
         {
-            if (o != null)
+            // The mail client's stand-in hands out plain objects, which ReleaseComObject refuses.
+            if (o != null && Marshal.IsComObject(o))
             {
                 // Only the runtime wrapper's reference count is decreased; setting the parameter
                 // to null does not clear the caller's field.
