@@ -28,13 +28,16 @@ namespace ActOutlookAddIn
 
         public OutlookApplication OutlookApplication { get; private set; }
 
+        protected override Microsoft.Office.Tools.Ribbon.RibbonBase[] CreateRibbonObjects() => new Microsoft.Office.Tools.Ribbon.RibbonBase[] { Globals.Ribbons.ActRibbon };
+
         private void ThisAddIn_Startup(object sender, EventArgs e)
         {
             apiHelper = new AddinAPIHelper();
             TaskScheduler scheduler = System.Threading.SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default;
-            bool connected = apiHelper.PrepareApi(scheduler, Dispatcher.CurrentDispatcher).Result;
-            ServiceContainer.Logger.LogDebug($"ThisAddIn_Startup: primary database connected {connected}");
             OutlookApplication = new OutlookApplication(Application);
+            // The primary database connects on the client's UI thread once Startup has returned.
+            apiHelper.PrepareApi(scheduler, Dispatcher.CurrentDispatcher).ContinueWith(t =>
+                ServiceContainer.Logger.LogDebug($"ThisAddIn_Startup: primary database connected {(t.IsFaulted ? false : t.Result)}"));
         }
 
         private void ThisAddIn_Shutdown(object sender, EventArgs e)

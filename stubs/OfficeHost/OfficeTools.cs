@@ -13,6 +13,11 @@ namespace Microsoft.Office.Tools
         public event EventHandler Shutdown;
 
         public void RaiseStartup() => Startup?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>The ribbons that the runtime shows for the add-in.</summary>
+        public Ribbon.RibbonBase[] GetRibbons() => CreateRibbonObjects();
+
+        protected virtual Ribbon.RibbonBase[] CreateRibbonObjects() => new Ribbon.RibbonBase[0];
         public void RaiseShutdown() => Shutdown?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -75,10 +75,10 @@ namespace Microsoft.Office.Interop.Outlook
         public void RaiseItemLoad(object item) => ItemLoad?.Invoke(item);
         public void RaiseOptionsPagesAdd() => OptionsPagesAdd?.Invoke(new PropertyPages());
 
-        /// <summary>New mail arrives: added to the Inbox (raising its ItemAdd), then NewMailEx with its entry id.</summary>
+        /// <summary>New mail arrives: moved into the Inbox (raising its ItemAdd), then NewMailEx with its entry id.</summary>
         public void Receive(MailItem mail)
         {
-            Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Items.Add(mail);
+            mail.Move(Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
             NewMailEx?.Invoke(mail.EntryID);
         }
 
@@ -91,7 +91,7 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly Dictionary<OlDefaultFolders, Folder> defaults = new Dictionary<OlDefaultFolders, Folder>();
         internal readonly Dictionary<string, object> ItemsById = new Dictionary<string, object>();
-        private int nextId;
+        private static int nextId;
 
         internal NameSpace(Application application, XElement mailbox)
         {
@@ -101,6 +101,7 @@ namespace Microsoft.Office.Interop.Outlook
             foreach (XElement folder in mailbox.Elements("Folder"))
             {
                 Folder f = new Folder(this, folder, null);
+                Folders.Add(f);
                 OlDefaultFolders kind;
                 if (Enum.TryParse((string)folder.Attribute("Default") ?? "", out kind))
                     defaults[kind] = f;
@@ -109,8 +110,10 @@ namespace Microsoft.Office.Interop.Outlook
 
         public Application Application { get; }
         public Recipient CurrentUser { get; }
+        public Folders Folders { get; } = new Folders();
 
-        internal string NewEntryId() => (++nextId).ToString("X16");
+        // Entry ids are unique across sessions, as the client's are.
+        internal string NewEntryId() => System.Threading.Interlocked.Increment(ref nextId).ToString("X16");
 
         public Folder GetDefaultFolder(OlDefaultFolders folder) => defaults[folder];
 
@@ -219,6 +222,14 @@ namespace Microsoft.Office.Interop.Outlook
         public void SaveAs(string path, object type = null) => File.WriteAllText(path, Subject + Environment.NewLine + Body);
 
         public void Delete() => ((Folder)Parent)?.Items.Remove(this);
+
+        /// <summary>Moves the item into the folder, which raises that folder's ItemAdd.</summary>
+        public object Move(MAPIFolder destination)
+        {
+            ((Folder)Parent)?.Items.Remove(this);
+            destination.Items.Add(this);
+            return this;
+        }
     }
 
     public class MailItem : OutlookItem

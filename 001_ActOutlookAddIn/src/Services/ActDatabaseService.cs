@@ -41,16 +41,20 @@ namespace ActOutlookAddIn.Services
             ActiveDatabase = PrimaryDatabase;
         }
 
-        /// <summary>Connects the named database and makes it active; false when it can't connect.</summary>
+        /// <summary>Connects the named database and makes it active, on the add-in's scheduler (the
+        /// mail client's UI thread) as the real connection completes there; false when it can't connect.</summary>
         public Task<bool> SetActive(string name)
         {
-            ActDatabase database = databases.FirstOrDefault(d => d.Name == name);
-            if (database == null)
-                return Task.FromResult(false);
-            bool connected = database.Connect();
-            ActiveDatabase = database;
-            ActiveDatabaseChanged?.Invoke(this, EventArgs.Empty);
-            return Task.FromResult(connected);
+            return Task.Factory.StartNew(() =>
+            {
+                ActDatabase database = databases.FirstOrDefault(d => d.Name == name);
+                if (database == null)
+                    return false;
+                bool connected = database.Connect();
+                ActiveDatabase = database;
+                ActiveDatabaseChanged?.Invoke(this, EventArgs.Empty);
+                return connected;
+            }, System.Threading.CancellationToken.None, TaskCreationOptions.None, Scheduler ?? TaskScheduler.Default);
         }
     }
 }
