@@ -70,8 +70,9 @@ public static class Program
                 default: Console.Error.WriteLine("unknown step " + step); return 2;
             }
             Pump();
-            Console.WriteLine("{0} {1}: active {2}; Change Preferences {3}", step, step == "quit" ? "" : argument, Databases.ActiveDatabase.Name,
-                ((RibbonButton)Controls(ribbon).First(c => c.Name == "ChangePreferences")).Enabled ? "enabled" : "disabled");
+            string pressed = step == "press" ? $" ({argument} {(((RibbonButton)Controls(ribbon).First(c => c.Name == argument)).Enabled ? "enabled" : "disabled")} again)" : "";
+            Console.WriteLine("{0} {1}: active {2}; Change Preferences {3}{4}", step, step == "quit" ? "" : argument, Databases.ActiveDatabase.Name,
+                ((RibbonButton)Controls(ribbon).First(c => c.Name == "ChangePreferences")).Enabled ? "enabled" : "disabled", pressed);
         }
 
         foreach (ActDatabase database in Databases.Databases)

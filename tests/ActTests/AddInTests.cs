@@ -136,7 +136,7 @@ namespace ActTests
         public void SynchronizeNowWithoutTheSyncUtilityIsLoggedAndComesBack()
         {
             string output = Run(null, null, "press", "SynchronizeNow", "press", "SynchronizeNow");
-            Assert.Contains("press SynchronizeNow: active Sales", output);
+            Assert.Contains("press SynchronizeNow: active Sales; Change Preferences enabled (SynchronizeNow enabled again)", output);
             Assert.Contains("Sync NOT FOUND", File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Act", "ActOutlookAddIn.log")));
         }
 
