@@ -66,7 +66,10 @@ public static class Program
                     RibbonDropDown databases = (RibbonDropDown)Controls(ribbon).First(c => c.Name == "cboDatabases");
                     databases.Choose(databases.Items.First(item => item.Label == argument));
                     break;
-                case "quit": client.RaiseQuit(); break;
+                case "quit":
+                    client.RaiseQuit();
+                    addIn.RaiseShutdown();
+                    break;
                 default: Console.Error.WriteLine("unknown step " + step); return 2;
             }
             Pump();

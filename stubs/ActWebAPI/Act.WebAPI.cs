@@ -67,9 +67,6 @@ namespace Act.WebAPI.Contracts
     {
         public string Id { get; set; }
         public string FullName { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
-        public string Company { get; set; }
         public string EmailAddress { get; set; }
         public bool? IsUser { get; set; }
         /// <summary>Every e-mail field of the contact by field name.</summary>

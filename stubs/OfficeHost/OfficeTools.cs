@@ -54,8 +54,9 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public class RibbonUI : IRibbonUI
     {
-        public int Invalidations { get; private set; }
-        public void Invalidate() => Invalidations++;
+        public void Invalidate()
+        {
+        }
     }
 
     public class RibbonFactory

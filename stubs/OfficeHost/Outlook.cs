@@ -54,8 +54,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Explorers Explorers { get; }
         public Inspectors Inspectors { get; }
 
-        public NameSpace GetNamespace(string type) => Session;
-
         public Explorer ActiveExplorer() => Explorers.Count > 0 ? Explorers[Explorers.Count] : null;
 
         public object CreateItem(OlItemType type)
@@ -72,8 +70,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         // What the client does, raised by the host.
         public void RaiseMAPILogonComplete() => MAPILogonComplete?.Invoke();
-        public void RaiseItemLoad(object item) => ItemLoad?.Invoke(item);
-        public void RaiseOptionsPagesAdd() => OptionsPagesAdd?.Invoke(new PropertyPages());
 
         /// <summary>New mail arrives: moved into the Inbox (raising its ItemAdd), then NewMailEx with its entry id.</summary>
         public void Receive(MailItem mail)
@@ -309,10 +305,7 @@ namespace Microsoft.Office.Interop.Outlook
         {
             if (!((Folder)Parent).Items.Cast<object>().Contains(this))
                 ((Folder)Parent).Items.Add(this);
-            Displayed = true;
         }
-
-        public bool Displayed { get; private set; }
 
         /// <summary>&lt;Appointment Subject="" Start="" End="" Location="" ResponseRequested="" ResponseStatus=""&gt;&lt;Organizer .../&gt;&lt;/Appointment&gt;</summary>
         public static AppointmentItem Parse(XElement appointment, NameSpace session)
@@ -432,8 +425,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         /// <summary>The user selects these items.</summary>
         public void Select(params object[] items) => Selection = new Selection(items);
-
-        public void RaiseClose() => Close?.Invoke();
     }
 
     public class Explorers : IEnumerable
@@ -458,9 +449,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class Inspector
     {
         public event InspectorEvents_10_CloseEventHandler Close;
-        public object CurrentItem { get; set; }
-        public void RaiseClose() => Close?.Invoke();
-    }
+        public object CurrentItem { get; set; }    }
 
     public class Inspectors : IEnumerable
     {
@@ -468,14 +457,6 @@ namespace Microsoft.Office.Interop.Outlook
         public event InspectorsEvents_NewInspectorEventHandler NewInspector;
         public int Count => inspectors.Count;
         public IEnumerator GetEnumerator() => inspectors.GetEnumerator();
-
-        public Inspector Add(object item)
-        {
-            Inspector inspector = new Inspector { CurrentItem = item };
-            inspectors.Add(inspector);
-            NewInspector?.Invoke(inspector);
-            return inspector;
-        }
     }
 
     // Item kinds that the add-in only tells apart.
