@@ -69,7 +69,8 @@ namespace ActOutlookAddIn.Services
                 return false;
             List<string> emails = OutlookApplication.DeconstructRecipients(appointment.Recipients).Select(r => r.EmailAddress).ToList();
             emails.Add(appointment.GetOrganizer().Address);
-            List<Contact> contacts = database.Api.FindContactsByEmail(emails, database.Contacts.EmailFields().Result);
+            IContactService contactService = database.Contacts;
+            List<Contact> contacts = contactService.GetContactsFromEmail(emails, contactService.EmailFields().Result).Result;
             ActivityType meeting = database.Api.GetActivityTypes().FirstOrDefault(t => t.Name == "Meeting");
             ActivityOccurrence activity = new ActivityOccurrence
             {
