@@ -67,6 +67,8 @@ namespace Act.Synchronization.Service.Common
 			// The name must match the embedded resource's manifest name, or building the icon
 			// fails.
 			this.notifyIcon.Icon = new System.Drawing.Icon(GetType().Module.Assembly.GetManifestResourceStream("Act.Synchronization.Service.Common.Running.ico"));
+			// The icon leaves the tray with the dialog, however the dialog closes.
+			this.serviceDialog.Closed += new System.EventHandler(this.serviceDialog_Closed);
 
 			// 
 			// contextMenu
@@ -176,6 +178,12 @@ namespace Act.Synchronization.Service.Common
 		private void notifyIcon_MouseDoubleClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			ShowMe();
+		}
+
+		private void serviceDialog_Closed(object sender, EventArgs e)
+		{
+			notifyIcon.Visible = false;
+			notifyIcon.Dispose();
 		}
 
 		private void OnExit(object sender, EventArgs e)

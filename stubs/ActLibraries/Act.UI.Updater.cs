@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.IO;
 using System.Net;
-using System.Threading;
 
 namespace Act.UI.Updater
 {
@@ -13,10 +12,11 @@ namespace Act.UI.Updater
         public delegate bool CheckForUpdateEventHandler(object sender, EventArgs e);
         public delegate void UpdateDetectedEventHandler(object sender, EventArgs e);
 
+        // UpdateHandler subscribes to both; polling is off there, so nothing raises them.
+#pragma warning disable CS0067
         public event CheckForUpdateEventHandler OnCheckForUpdate;
         public event UpdateDetectedEventHandler OnUpdateDetected;
-
-        private Timer pollTimer;
+#pragma warning restore CS0067
 
         // Read when the updater is first used: under Mono the web services client swaps the
         // configuration system on its first call, and app settings read later come back empty.
@@ -50,61 +50,35 @@ namespace Act.UI.Updater
 
         public void EndInit()
         {
-            if (Poller.AutoStart)
-                pollTimer = new Timer(_ => Poll(), null, TimeSpan.Zero, TimeSpan.FromSeconds(Poller.PollIntervalSeconds));
         }
 
         public void StopPollerDownloader()
         {
-            pollTimer?.Dispose();
-            pollTimer = null;
         }
 
-        /// <summary>One polling round: asks the handler for an update and, when there is one, raises
-        /// OnUpdateDetected (and downloads when the poller is set to).</summary>
-        private void Poll()
-        {
-            if (OnCheckForUpdate == null || !OnCheckForUpdate(this, EventArgs.Empty))
-                return;
-            OnUpdateDetected?.Invoke(this, EventArgs.Empty);
-            if (Poller.DownloadOnDetection)
-                DownloadUpdate();
-        }
-
-        /// <summary>Downloads the file at UpdateUrl into the downloader's folder, retrying as set.</summary>
+        /// <summary>Downloads the file at UpdateUrl into the downloader's folder.</summary>
         public string DownloadUpdate()
         {
             Uri source = new Uri(UpdateUrl);
             Directory.CreateDirectory(Downloader.DownloadFolder);
             string target = Path.Combine(Downloader.DownloadFolder, Path.GetFileName(source.LocalPath));
-            for (int attempt = 1; ; attempt++)
-            {
-                try
-                {
-                    using (WebClient client = new WebClient())
-                        client.DownloadFile(source, target);
-                    return target;
-                }
-                catch (WebException) when (attempt < Downloader.DownloadRetryAttempts)
-                {
-                    Thread.Sleep(TimeSpan.FromSeconds(Downloader.SecondsBetweenDownloadRetry));
-                }
-            }
+            using (WebClient client = new WebClient())
+                client.DownloadFile(source, target);
+            return target;
         }
     }
 
     public class UpdatePoller
     {
-        public bool AutoStart { get; set; } = true;
-        public bool DownloadOnDetection { get; set; } = true;
-        public int PollIntervalSeconds { get; set; } = 3600;
+        public bool AutoStart { get; set; }
+        public bool DownloadOnDetection { get; set; }
     }
 
     public class UpdateDownloader
     {
-        public int DownloadRetryAttempts { get; set; } = 3;
-        public int SecondsBetweenDownloadRetry { get; set; } = 60;
-        public int UpdateRetryAttempts { get; set; } = 3;
+        public int DownloadRetryAttempts { get; set; }
+        public int SecondsBetweenDownloadRetry { get; set; }
+        public int UpdateRetryAttempts { get; set; }
         public string DownloadFolder { get; set; } = Path.Combine(Path.GetTempPath(), "ActUpdates");
     }
 }

@@ -64,6 +64,8 @@ namespace ActTests
 
         private static string ToastText => (string)typeof(PopupToastNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast);
 
+        private NotifyIcon TrayNotifyIcon => (NotifyIcon)typeof(TrayIcon).GetField("notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trayIcon);
+
         private MenuItem TrayMenu(string text)
         {
             Menu menu = (Menu)typeof(TrayIcon).GetField("contextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trayIcon);
@@ -119,18 +121,18 @@ namespace ActTests
 
             // No ProductId: the latest version.
             dialog.CheckForUpdate();
-            Assert.Equal("You have the latest version.", ToastText);
+            Assert.Equal("You're running the latest version.", ToastText);
 
             // The service knows a newer version of this product.
             Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ProductId", "INTSYNC");
             dialog.CheckForUpdate();
-            Assert.StartsWith("New update available", ToastText);
-            Assert.True(Toast.ContentClickable);
+            Assert.Equal("An Update is available!", ToastText);
+            Assert.False(Toast.ContentClickable);
 
             // A hotfix message counts as an update too (here from the tray menu).
             Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ProductId", "INTSYNC-HOTFIX");
             TrayMenu("Check for Update").PerformClick();
-            Assert.StartsWith("New update available", ToastText);
+            Assert.Equal("An Update is available!", ToastText);
         }
 
         [Fact]
@@ -140,6 +142,10 @@ namespace ActTests
             File.Delete(downloaded);
             Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ProductId", "INTSYNC");
             UiHelper.Find<Button>(dialog, "Check for &Update").PerformClick();
+            // Only a balloon that begins with "New Developments!" opens the details on a click.
+            PopupBalloon balloon = (PopupBalloon)typeof(UpdateHandler).GetField("popupBalloon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog.UpdateHandler);
+            balloon.Display("New Developments! Version 2.0", null, 10);
+            Assert.True(Toast.ContentClickable);
 
             string details = null;
             UiHelper.Answering(f => f is UpdateDetails, f =>
@@ -152,6 +158,7 @@ namespace ActTests
             Assert.Equal("Internet Sync Service 2.0: faster synchronization.", details);
             Assert.Equal("Internet Sync Service 2.0 update package", File.ReadAllText(downloaded).Trim());
             Assert.True(dialog.IsDisposed);
+            Assert.False(TrayNotifyIcon.Visible);
         }
 
         [Fact]
