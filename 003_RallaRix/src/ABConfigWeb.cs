@@ -45,7 +45,7 @@ namespace RallaRix
                 Controls.AddRange(new Control[] { new Label { Left = 10, Top = top + 3, Width = 20, Text = (i + 1).ToString() }, padFiles[i], browse, users[i], this.passwords[i] });
                 Load(i, databasePaths, usernames, passwords);
             }
-            Button ok = new Button { Left = 384, Top = 130, Text = "OK", DialogResult = DialogResult.OK };
+            Button ok = new Button { Left = 384, Top = 130, Text = "OK" };
             Button cancel = new Button { Left = 465, Top = 130, Text = "Cancel", DialogResult = DialogResult.Cancel };
             Controls.AddRange(new Control[] { ok, cancel });
             AcceptButton = ok;
@@ -56,11 +56,11 @@ namespace RallaRix
                 try
                 {
                     Save(paths, names, secrets);
+                    DialogResult = DialogResult.OK;
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    DialogResult = DialogResult.None;
                 }
             };
         }

@@ -20,7 +20,7 @@ namespace Act.Outlook.Service.Web
         private readonly Button searchButton = new Button { Left = 292, Top = 42, Width = 80, Text = "&Search" };
         private readonly CheckedListBox contactsListBox = new CheckedListBox { Left = 12, Top = 74, Width = 360, Height = 200, CheckOnClick = true };
         private readonly CheckBox privateCheckBox = new CheckBox { Left = 12, Top = 284, Width = 200, Text = "&Private history" };
-        private readonly Button okButton = new Button { Left = 212, Top = 312, Text = "OK", DialogResult = DialogResult.OK };
+        private readonly Button okButton = new Button { Left = 212, Top = 312, Text = "OK" };
         private readonly Button cancelButton = new Button { Left = 297, Top = 312, Text = "Cancel", DialogResult = DialogResult.Cancel };
 
         public SelectContactsDialog(IServiceProvider services, DRADEVANHistoryService service, WebDatabaseInfo databaseInfo, OutlookContact[] selectedContacts, bool createNewContact)
@@ -43,10 +43,9 @@ namespace Act.Outlook.Service.Web
             okButton.Click += (s, e) =>
             {
                 if (AttachContacts.Length == 0)
-                {
                     MessageBox.Show(this, strings.NoContactsSelectedMessage, strings.ACTShortName);
-                    DialogResult = DialogResult.None;
-                }
+                else
+                    DialogResult = DialogResult.OK;
             };
         }
 

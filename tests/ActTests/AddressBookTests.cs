@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Act.Framework.Interop;
 using Act.Outlook.Service.Interfaces;
@@ -8,6 +9,7 @@ using Act.Outlook.Service.Shared;
 using Act.Outlook.Service.Web;
 using Microsoft.Win32;
 using RallaRix;
+using RallaRix.Dialogs;
 using Xunit;
 
 namespace ActTests
@@ -85,8 +87,17 @@ namespace ActTests
         {
             string pad = System.IO.Path.Combine(Repo.Root, "examples", "addressbook", "Sales.pad");
             string[] paths = { pad }, users = { "chris" }, passwords = { "secret" };
-            UiHelper.Answering(f => f is ABConfigWeb, f => UiHelper.Find<Button>(f, "OK").PerformClick(),
-                () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords));
+            // A PAD file that can't be read is reported and the dialog stays with the user's rows.
+            int refused = 0;
+            UiHelper.Answering(f => f is ABConfigWeb && refused > 0 && ++refused > 3, f =>
+            {
+                UiHelper.Find<TextBox>(f, pad + ".missing").Text = pad;
+                UiHelper.Find<Button>(f, "OK").PerformClick();
+            }, () => UiHelper.Answering(f => f is ABConfigWeb && refused == 0, f =>
+            {
+                UiHelper.Find<TextBox>(f, pad).Text = pad + ".missing";
+                UiHelper.Answering(m => m.GetType().Name == "MessageBoxForm", m => { refused = 1; m.Close(); }, () => UiHelper.Find<Button>(f, "OK").PerformClick());
+            }, () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords)));
 
             Assert.Equal(new[] { pad, "", "" }, paths);
             IDatabaseInfo book = ((IOutlookAddressBookService)Services.GetServiceProvider().GetService(typeof(IOutlookAddressBookService))).AddressBooks.Single();
@@ -113,11 +124,22 @@ namespace ActTests
                 () => new DupesControl().Display(null, task.Dupes));
             Assert.Equal(new[] { "Ann L (ann@lee.example)" }, listed);
 
-            // Cancelled after the first recipient: the rest are not created.
-            ProgressControl halted = new ProgressControl(new List<RecipientInfo> { new RecipientInfo("eve@park.example", "Eve Park"), recipients[1] }, DatabaseControlHelper.ConfiguredDatabase);
-            halted.Progress += (s, e) => halted.HaltWorker();
-            halted.Run();
-            Assert.True(halted.Cancelled);
+            // The close box and Cancel, pressed while the first recipient is in hand, halt the task
+            // and keep the dialog until the task is done: the rest are not created.
+            ProgressControl halted = new ProgressControl(new List<RecipientInfo> { new RecipientInfo("eve@park.example", "Eve Park"), new RecipientInfo("hal@x.example", "Hal") }, DatabaseControlHelper.ConfiguredDatabase);
+            ManualResetEvent pressed = new ManualResetEvent(false);
+            int handled = 0;
+            bool keptOpen = false;
+            halted.Progress += (s, e) => { handled++; pressed.WaitOne(10000); };
+            UiHelper.Answering(f => f is BackgroundTaskProgressDialog, f =>
+            {
+                f.Close();
+                UiHelper.Find<Button>(f, "Cancel").PerformClick();
+                keptOpen = f.Visible && halted.Cancelled;
+                pressed.Set();
+            }, halted.Run);
+            Assert.True(keptOpen);
+            Assert.Equal(1, handled);
             Assert.Equal(new[] { "Eve Park" }, halted.Dupes.Select(d => d.DisplayName));
         }
 

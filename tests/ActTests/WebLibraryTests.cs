@@ -112,7 +112,9 @@ namespace ActTests
             bool makePrivate = false;
 
             OutlookContact[] chosen = null;
-            UiHelper.Answering(f => f is SelectContactsDialog, f =>
+            // OK with nothing ticked is refused and the dialog stays.
+            int refused = 0;
+            UiHelper.Answering(f => f is SelectContactsDialog && refused > 0 && ++refused > 3, f =>
             {
                 UiHelper.Find<TextBox>(f).Text = "lee";
                 UiHelper.Find<Button>(f, "&Search").PerformClick();
@@ -120,7 +122,9 @@ namespace ActTests
                 list.SetItemChecked(list.Items.Count - 1, true);
                 UiHelper.Find<CheckBox>(f).Checked = true;
                 UiHelper.Find<Button>(f, "OK").PerformClick();
-            }, () => chosen = new WebServiceHelper().GetContacts(null, sales, null, false, ref item, ref makePrivate));
+            }, () => UiHelper.Answering(f => f is SelectContactsDialog && refused == 0, f =>
+                UiHelper.Answering(m => m.GetType().Name == "MessageBoxForm", m => { refused = 1; m.Close(); }, () => UiHelper.Find<Button>(f, "OK").PerformClick()),
+                () => chosen = new WebServiceHelper().GetContacts(null, sales, null, false, ref item, ref makePrivate)));
             Assert.Equal(new[] { "Carla Diaz" }, chosen.Select(c => c.Name));
             Assert.Equal("Sales", item.Database);
             Assert.True(makePrivate);

@@ -13,10 +13,12 @@ namespace RallaRix.Dialogs
     {
         private readonly ProgressBar progressBar = new ProgressBar { Left = 12, Top = 36, Width = 300 };
         private readonly Button cancelButton = new Button { Left = 237, Top = 68, Text = "Cancel" };
+        private readonly IBackgroundTask task;
         private volatile bool done;
 
         public BackgroundTaskProgressDialog(IBackgroundTask task, int count, string caption, string message)
         {
+            this.task = task;
             Text = caption;
             ClientSize = new System.Drawing.Size(324, 103);
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -27,7 +29,7 @@ namespace RallaRix.Dialogs
             Controls.Add(progressBar);
             Controls.Add(cancelButton);
             CancelButton = cancelButton;
-            cancelButton.Click += (s, e) => { task.HaltWorker(); cancelButton.Enabled = false; };
+            cancelButton.Click += (s, e) => Close();
             CreateHandle();
 
             // Both events come from the task's thread.
@@ -39,6 +41,20 @@ namespace RallaRix.Dialogs
         {
             base.OnShown(e);
             CloseWhenShown();
+        }
+
+        /// <summary>
+        /// Cancel, Escape and the close box halt the task; the dialog stays until it is done.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (!done)
+            {
+                e.Cancel = true;
+                task.HaltWorker();
+                cancelButton.Enabled = false;
+            }
+            base.OnFormClosing(e);
         }
 
         private void CloseWhenShown()
