@@ -54,23 +54,31 @@ public static class Program
         {
             string step = args[i], argument = i + 1 < args.Length ? args[i + 1] : null;
             if (step != "quit") i++;
-            switch (step)
+            // The add-in runtime reports an exception from the add-in's callback and goes on.
+            try
             {
-                case "receive": client.Receive((Outlook.MailItem)Find(client, argument)); break;
-                case "send": ((Outlook.MailItem)Find(client, argument)).Move(client.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderSentMail)); break;
-                case "accept": ((Outlook.AppointmentItem)Find(client, argument)).Move(client.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar)); break;
-                case "delete": ((Outlook.OutlookItem)Find(client, argument)).Delete(); break;
-                case "select": explorer.Select(argument.Split(',').Select(s => Find(client, s)).ToArray()); break;
-                case "press": ((RibbonButton)Controls(ribbon).First(c => c.Name == argument)).PerformClick(); break;
-                case "database":
-                    RibbonDropDown databases = (RibbonDropDown)Controls(ribbon).First(c => c.Name == "cboDatabases");
-                    databases.Choose(databases.Items.First(item => item.Label == argument));
-                    break;
-                case "quit":
-                    client.RaiseQuit();
-                    addIn.RaiseShutdown();
-                    break;
-                default: Console.Error.WriteLine("unknown step " + step); return 2;
+                switch (step)
+                {
+                    case "receive": client.Receive((Outlook.MailItem)Find(client, argument)); break;
+                    case "send": ((Outlook.MailItem)Find(client, argument)).Move(client.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderSentMail)); break;
+                    case "accept": ((Outlook.AppointmentItem)Find(client, argument)).Move(client.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar)); break;
+                    case "delete": ((Outlook.OutlookItem)Find(client, argument)).Delete(); break;
+                    case "select": explorer.Select(argument.Split(',').Select(s => Find(client, s)).ToArray()); break;
+                    case "press": ((RibbonButton)Controls(ribbon).First(c => c.Name == argument)).PerformClick(); break;
+                    case "database":
+                        RibbonDropDown databases = (RibbonDropDown)Controls(ribbon).First(c => c.Name == "cboDatabases");
+                        databases.Choose(databases.Items.First(item => item.Label == argument));
+                        break;
+                    case "quit":
+                        client.RaiseQuit();
+                        addIn.RaiseShutdown();
+                        break;
+                    default: Console.Error.WriteLine("unknown step " + step); return 2;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("{0} {1}: the add-in failed: {2}", step, argument, e.Message);
             }
             Pump();
             string pressed = step == "press" ? $" ({argument} {(((RibbonButton)Controls(ribbon).First(c => c.Name == argument)).Enabled ? "enabled" : "disabled")} again)" : "";
@@ -80,9 +88,6 @@ public static class Program
 
         foreach (ActDatabase database in Databases.Databases)
             Print(database);
-        Console.WriteLine("notifications:");
-        foreach (KeyValuePair<string, string> shown in ((NotificationService)ServiceContainer.Notifications).Shown)
-            Console.WriteLine("  {0}: {1}", shown.Key, shown.Value.Replace(Environment.NewLine, " | ").Trim());
         Console.WriteLine("windows after quit: explorers {0}, inspectors {1}", OutlookApplication.ExplorerWindows.Count, OutlookApplication.InspectorWindows.Count);
         return 0;
     }
@@ -100,7 +105,7 @@ public static class Program
         configuration.Save(ActDatabaseConfiguration.FileName);
     }
 
-    /// <summary>The user answers each message box with its default button.</summary>
+    /// <summary>The user reads each message box (title and text) and answers it with its default button.</summary>
     private static void AnswerMessageBoxes()
     {
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -108,7 +113,8 @@ public static class Program
         {
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Console.WriteLine("message box: {0}", box.Text);
+                string text = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+                Console.WriteLine("message box: {0}: {1}", box.Text, text.Replace(Environment.NewLine, " | ").Trim());
                 box.Close();
             }
         };

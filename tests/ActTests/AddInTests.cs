@@ -114,14 +114,14 @@ namespace ActTests
         {
             string output = Run(null, null, "select", "Price list", "press", "QuickAttachToContacts");
             Assert.Contains("history \"Price list\" 2026-12-01 09:00 sent on Bob Stone, Ann Lee", output);
-            Assert.Contains("Attach to Contacts: History created for: |  | \tAnn Lee (Price list)", output);
+            Assert.Contains("message box: Attach to Contacts: History created for: |  | \tAnn Lee (Price list)", output);
 
             output = Run(Preference(Me + "HISTORYATTACHCREATECONTACTS", "TRUE"), null, "select", "Hello", "press", "QuickAttachToContacts");
             Assert.Contains("contact Nina New <nina@new.example>", output);
             Assert.Contains("history \"Hello\" 2026-12-02 10:00 sent on Nina New", output);
 
             output = Run(Preference(Me + "HISTORYATTACHOPTION", "None"), null, "select", "Price list", "press", "QuickAttachToContacts");
-            Assert.Contains("Create History: No history is recorded", output);
+            Assert.Contains("message box: Create History: No history is recorded", output);
         }
 
         [Fact]

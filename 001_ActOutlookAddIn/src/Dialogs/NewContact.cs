@@ -6,13 +6,19 @@ namespace ActOutlookAddIn.Dialogs
     public class NewContact : ActDialogWindow
     {
         private readonly System.Windows.Controls.TextBox nameBox, emailBox;
+        private Contact theContact;
 
         public NewContact()
         {
             Title = Properties.Resources.ActRibbon_CreateContact;
             nameBox = AddField("Name:");
             emailBox = AddField("E-mail:");
-            AddButtons(() => !string.IsNullOrWhiteSpace(nameBox.Text));
+            // The contact is taken from the boxes while OK is handled, on the dialog's thread.
+            AddButtons(() =>
+            {
+                theContact = new Contact { FullName = NewContact_ContactName.Trim(), EmailAddress = NewContact_EmailAddress.Trim() };
+                return theContact.FullName.Length > 0;
+            });
         }
 
         public NewContact(Contact contact) : this()
@@ -34,6 +40,6 @@ namespace ActOutlookAddIn.Dialogs
         }
 
         /// <summary>The contact as entered.</summary>
-        public Contact TheContact => new Contact { FullName = NewContact_ContactName.Trim(), EmailAddress = NewContact_EmailAddress.Trim() };
+        public Contact TheContact => theContact;
     }
 }

@@ -11,6 +11,7 @@ namespace ActOutlookAddIn.Dialogs
     {
         private readonly List<Func<KeyValuePair<string, string>>> editors = new List<Func<KeyValuePair<string, string>>>();
         private readonly Dictionary<string, string> initial = new Dictionary<string, string>();
+        private List<KeyValuePair<string, string>> changedPreferences;
 
         public Preferences()
         {
@@ -28,11 +29,16 @@ namespace ActOutlookAddIn.Dialogs
             Check("Exclude my record when attaching", options.QAEXCLUDEMYRECORDFORCONTACTS, options.QAExcludeMyRecordForContacts);
             Check("Notify me of unmatched contacts", options.NOTIFYUNMATCHEDCONTACTS, options.NotifyNonExistingContacts);
             Choice("Accepted invitations:", options.InvitationCreateActivity, options.AppointmentEditCreateOptions);
-            AddButtons(() => true);
+            // The changes are taken from the controls while OK is handled, on the dialog's thread.
+            AddButtons(() =>
+            {
+                changedPreferences = editors.Select(e => e()).Where(p => initial[p.Key] != p.Value).ToList();
+                return true;
+            });
         }
 
         /// <summary>The preferences whose value the user changed, by key.</summary>
-        public List<KeyValuePair<string, string>> ChangedPreferences => editors.Select(e => e()).Where(p => initial[p.Key] != p.Value).ToList();
+        public List<KeyValuePair<string, string>> ChangedPreferences => changedPreferences;
 
         private void Choice<T>(string label, string key, T value) where T : struct
         {

@@ -50,16 +50,13 @@ namespace ActOutlookAddIn.Services
         void ShowNotification(string title, string text);
     }
 
-    /// <summary>Keeps every notification shown and writes it to the log.</summary>
+    /// <summary>Shows each notification in a message box and writes it to the log.</summary>
     public class NotificationService : INotificationService
     {
-        public List<KeyValuePair<string, string>> Shown { get; } = new List<KeyValuePair<string, string>>();
-
         public void ShowNotification(string title, string text)
         {
-            lock (Shown)
-                Shown.Add(new KeyValuePair<string, string>(title, text));
             ServiceContainer.Logger.LogDebug($"Notification {title}: {text}");
+            System.Windows.Forms.MessageBox.Show(text, title);
         }
     }
 }
