@@ -23,9 +23,9 @@ namespace RallaRix
         public ABConfigWeb(ref string[] databasePaths, ref string[] usernames, ref string[] passwords)
         {
             // The arrays are filled in place when OK saves, so each holds a slot for every book.
-            Array.Resize(ref databasePaths, Math.Max(BOOKS, databasePaths?.Length ?? 0));
-            Array.Resize(ref usernames, Math.Max(BOOKS, usernames?.Length ?? 0));
-            Array.Resize(ref passwords, Math.Max(BOOKS, passwords?.Length ?? 0));
+            Array.Resize(ref databasePaths, Math.Max(BOOKS, databasePaths == null ? 0 : databasePaths.Length));
+            Array.Resize(ref usernames, Math.Max(BOOKS, usernames == null ? 0 : usernames.Length));
+            Array.Resize(ref passwords, Math.Max(BOOKS, passwords == null ? 0 : passwords.Length));
             Text = "Web Address Books";
             ClientSize = new System.Drawing.Size(560, 170);
             FormBorderStyle = FormBorderStyle.FixedDialog;

@@ -71,7 +71,7 @@ namespace ActTests
             Assert.Contains("Create Contact (disabled)", output);
 
             output = Run(Preference(Me + "INITIALOUTLOOKSETUPDATE", null), null, "database", "Sales");
-            Assert.Equal(1, CountOf(output, "message box: ACT! for Outlook"));
+            Assert.Equal(1, CountOf(output, "message box: E-mail History"));
             Assert.Contains("preference " + Me + "INITIALOUTLOOKSETUPDATE = ", output);
         }
 

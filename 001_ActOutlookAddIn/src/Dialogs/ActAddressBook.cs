@@ -15,7 +15,7 @@ namespace ActOutlookAddIn.Dialogs
     /// </summary>
     public class ActAddressBookViewModel
     {
-        private readonly Outlook.MailItem composedMail;
+        private readonly Outlook.MailItem _composedMail;
 
         public ActAddressBookViewModel()
         {
@@ -23,8 +23,8 @@ namespace ActOutlookAddIn.Dialogs
 
         public ActAddressBookViewModel(Outlook.MailItem composedMail)
         {
-            this.composedMail = composedMail;
-            IsEmailCompose = composedMail != null;
+            _composedMail = composedMail;
+            IsEmailCompose = _composedMail != null;
         }
 
         public bool IsContactPicker { get; set; } = true;
@@ -39,8 +39,8 @@ namespace ActOutlookAddIn.Dialogs
         /// <summary>Selects the contacts that hold these addresses.</summary>
         public void AddExistingContacts(string[] emails)
         {
-            IContactService contacts = Database.Contacts;
-            foreach (Contact contact in contacts.GetContactsFromEmail(emails.ToList(), contacts.EmailFields().Result).Result)
+            var contacts = Database.Contacts;
+            foreach (var contact in contacts.GetContactsFromEmail(emails.ToList(), contacts.EmailFields().Result).Result)
                 if (!Selected.Any(s => s.Id == contact.Id))
                     Selected.Add(contact);
         }
@@ -51,60 +51,60 @@ namespace ActOutlookAddIn.Dialogs
         public void Search(string text)
         {
             SearchResults.Clear();
-            foreach (Contact contact in Database.Api.SearchContacts(text))
+            foreach (var contact in Database.Api.SearchContacts(text))
                 SearchResults.Add(contact);
         }
 
         /// <summary>Adds the selected contacts' addresses to the mail being written.</summary>
         public void AddSelectedToMail()
         {
-            if (composedMail == null) return;
-            foreach (Contact contact in Selected.Where(c => !string.IsNullOrEmpty(c.EmailAddress)))
-                composedMail.Recipients.Add(contact.EmailAddress);
+            if (_composedMail == null) return;
+            foreach (var contact in Selected.Where(c => !string.IsNullOrEmpty(c.EmailAddress)))
+                _composedMail.Recipients.Add(contact.EmailAddress);
         }
     }
 
     public class ActAddressBook : ActDialogWindow
     {
-        private readonly ActAddressBookViewModel viewModel;
-        private readonly ListBox results = new ListBox { Height = 150, DisplayMemberPath = "FullName" };
-        private readonly ListBox selected = new ListBox { Height = 100, DisplayMemberPath = "FullName" };
-        private bool singleSelect;
+        private readonly ActAddressBookViewModel _viewModel;
+        private readonly ListBox _results = new ListBox { Height = 150, DisplayMemberPath = "FullName" };
+        private readonly ListBox _selected = new ListBox { Height = 100, DisplayMemberPath = "FullName" };
+        private bool _singleSelect;
 
         public bool _Cancelled = true;
 
         public ActAddressBook(ActAddressBookViewModel viewModel)
         {
-            this.viewModel = viewModel;
+            _viewModel = viewModel;
             Title = Properties.Resources.ActAddressBook_Title;
-            TextBox search = AddField("Search:");
-            Button find = new Button { Content = "Find", HorizontalAlignment = HorizontalAlignment.Left, MinWidth = 75 };
-            find.Click += (s, e) => viewModel.Search(search.Text);
+            var search = AddField("Search:");
+            var find = new Button { Content = "Find", HorizontalAlignment = HorizontalAlignment.Left, MinWidth = 75 };
+            find.Click += (s, e) => _viewModel.Search(search.Text);
             Panel.Children.Add(find);
-            results.ItemsSource = viewModel.SearchResults;
-            Panel.Children.Add(results);
-            Button add = new Button { Content = "Add", HorizontalAlignment = HorizontalAlignment.Left, MinWidth = 75 };
+            _results.ItemsSource = _viewModel.SearchResults;
+            Panel.Children.Add(_results);
+            var add = new Button { Content = "Add", HorizontalAlignment = HorizontalAlignment.Left, MinWidth = 75 };
             add.Click += (s, e) =>
             {
-                if (results.SelectedItem is Contact contact && !viewModel.Selected.Contains(contact))
+                if (_results.SelectedItem is Contact contact && !_viewModel.Selected.Contains(contact))
                 {
-                    if (singleSelect) viewModel.Selected.Clear();
-                    viewModel.Selected.Add(contact);
+                    if (_singleSelect) _viewModel.Selected.Clear();
+                    _viewModel.Selected.Add(contact);
                 }
             };
             Panel.Children.Add(add);
-            selected.ItemsSource = viewModel.Selected;
-            Panel.Children.Add(selected);
+            _selected.ItemsSource = _viewModel.Selected;
+            Panel.Children.Add(_selected);
             AddButtons(() =>
             {
                 _Cancelled = false;
-                if (viewModel.IsEmailCompose && viewModel.SelectorsVisible) viewModel.AddSelectedToMail();
+                if (_viewModel.IsEmailCompose && _viewModel.SelectorsVisible) _viewModel.AddSelectedToMail();
                 return true;
             });
         }
 
-        public void SetSingleSelect() => singleSelect = true;
+        public void SetSingleSelect() => _singleSelect = true;
 
-        public List<Contact> GetSelectedContacts() => viewModel.Selected.Count > 0 ? viewModel.Selected.ToList() : null;
+        public List<Contact> GetSelectedContacts() => _viewModel.Selected.Count > 0 ? _viewModel.Selected.ToList() : null;
     }
 }

@@ -16,7 +16,7 @@ namespace ActOutlookAddIn.Dialogs
             Panel.Children.Add(new Label { Content = "Attached to:" });
             Panel.Children.Add(new ListBox { Height = 100, ItemsSource = ViewModel.ExistingContacts, DisplayMemberPath = "FullName" });
             Panel.Children.Add(new Label { Content = "Not matched:" });
-            ListBox unmatched = new ListBox { Height = 100, ItemsSource = ViewModel.UnmatchedContacts, DisplayMemberPath = "EmailAddress" };
+            var unmatched = new ListBox { Height = 100, ItemsSource = ViewModel.UnmatchedContacts, DisplayMemberPath = "EmailAddress" };
             unmatched.SelectionChanged += (s, e) => ViewModel.SelectedUnmatched = unmatched.SelectedItem as Act.WebAPI.Contracts.Contact;
             Panel.Children.Add(unmatched);
             Panel.Children.Add(new Button { Content = "Attach to a new contact...", Command = ViewModel.AttachToNewContactCommand });

@@ -5,19 +5,19 @@ namespace ActOutlookAddIn.Dialogs
     /// <summary>Creates a contact: its name and e-mail address, filled in from the mail.</summary>
     public class NewContact : ActDialogWindow
     {
-        private readonly System.Windows.Controls.TextBox nameBox, emailBox;
-        private Contact theContact;
+        private readonly System.Windows.Controls.TextBox _nameBox, _emailBox;
+        private Contact _theContact;
 
         public NewContact()
         {
             Title = Properties.Resources.ActRibbon_CreateContact;
-            nameBox = AddField("Name:");
-            emailBox = AddField("E-mail:");
+            _nameBox = AddField("Name:");
+            _emailBox = AddField("E-mail:");
             // The contact is taken from the boxes while OK is handled, on the dialog's thread.
             AddButtons(() =>
             {
-                theContact = new Contact { FullName = NewContact_ContactName.Trim(), EmailAddress = NewContact_EmailAddress.Trim() };
-                return theContact.FullName.Length > 0;
+                _theContact = new Contact { FullName = NewContact_ContactName.Trim(), EmailAddress = NewContact_EmailAddress.Trim() };
+                return _theContact.FullName.Length > 0;
             });
         }
 
@@ -29,17 +29,17 @@ namespace ActOutlookAddIn.Dialogs
 
         public string NewContact_ContactName
         {
-            get { return nameBox.Text; }
-            set { nameBox.Text = value ?? string.Empty; }
+            get { return _nameBox.Text; }
+            set { _nameBox.Text = value ?? string.Empty; }
         }
 
         public string NewContact_EmailAddress
         {
-            get { return emailBox.Text; }
-            set { emailBox.Text = value ?? string.Empty; }
+            get { return _emailBox.Text; }
+            set { _emailBox.Text = value ?? string.Empty; }
         }
 
         /// <summary>The contact as entered.</summary>
-        public Contact TheContact => theContact;
+        public Contact TheContact => _theContact;
     }
 }

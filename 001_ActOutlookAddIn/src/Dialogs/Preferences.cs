@@ -9,14 +9,14 @@ namespace ActOutlookAddIn.Dialogs
     /// <summary>The e-mail history preferences of the primary database; OK lists what changed.</summary>
     public class Preferences : ActDialogWindow
     {
-        private readonly List<Func<KeyValuePair<string, string>>> editors = new List<Func<KeyValuePair<string, string>>>();
-        private readonly Dictionary<string, string> initial = new Dictionary<string, string>();
-        private List<KeyValuePair<string, string>> changedPreferences;
+        private readonly List<Func<KeyValuePair<string, string>>> _editors = new List<Func<KeyValuePair<string, string>>>();
+        private readonly Dictionary<string, string> _initial = new Dictionary<string, string>();
+        private List<KeyValuePair<string, string>> _changedPreferences;
 
         public Preferences()
         {
             Title = Properties.Resources.ActRibbon_ChangePreferences;
-            OptionsWrapper options = HistoryRecordingOptions.GetPrimaryPreferences();
+            var options = HistoryRecordingOptions.GetPrimaryPreferences();
             Choice("Sent e-mail history:", options.AASENTHISTORYTYPE, options.AASentHistoryType);
             Check("Sent e-mail history is private", options.AASENTHISTORYISPRIVATE, options.AASentHistoryIsPrivate);
             Check("Exclude my record from sent e-mail", options.AASENTEXCLUDEMYRECORD, options.AASentExcludeMyRecord);
@@ -32,26 +32,26 @@ namespace ActOutlookAddIn.Dialogs
             // The changes are taken from the controls while OK is handled, on the dialog's thread.
             AddButtons(() =>
             {
-                changedPreferences = editors.Select(e => e()).Where(p => initial[p.Key] != p.Value).ToList();
+                _changedPreferences = _editors.Select(e => e()).Where(p => _initial[p.Key] != p.Value).ToList();
                 return true;
             });
         }
 
         /// <summary>The preferences whose value the user changed, by key.</summary>
-        public List<KeyValuePair<string, string>> ChangedPreferences => changedPreferences;
+        public List<KeyValuePair<string, string>> ChangedPreferences => _changedPreferences;
 
         private void Choice<T>(string label, string key, T value) where T : struct
         {
-            initial[key] = value.ToString();
-            ComboBox combo = AddChoice(label, Enum.GetValues(typeof(T)).Cast<T>().Where(v => v.ToString() != "Invalid").ToList(), value);
-            editors.Add(() => new KeyValuePair<string, string>(key, combo.SelectedItem?.ToString() ?? initial[key]));
+            _initial[key] = value.ToString();
+            var combo = AddChoice(label, Enum.GetValues(typeof(T)).Cast<T>().Where(v => v.ToString() != "Invalid").ToList(), value);
+            _editors.Add(() => new KeyValuePair<string, string>(key, combo.SelectedItem?.ToString() ?? _initial[key]));
         }
 
         private void Check(string label, string key, bool value)
         {
-            initial[key] = value.ToString().ToUpper();
-            CheckBox check = AddCheck(label, value);
-            editors.Add(() => new KeyValuePair<string, string>(key, (check.IsChecked == true).ToString().ToUpper()));
+            _initial[key] = value.ToString().ToUpper();
+            var check = AddCheck(label, value);
+            _editors.Add(() => new KeyValuePair<string, string>(key, (check.IsChecked == true).ToString().ToUpper()));
         }
     }
 }

@@ -12,12 +12,14 @@ namespace ActOutlookAddIn.Services
     /// <summary>One configured database: its client and the services over it.</summary>
     public class ActDatabase
     {
-        private readonly ActDatabaseConfiguration.DatabaseEntry entry;
-        private readonly CancellationTokenSource cancellation = new CancellationTokenSource();
+        private const string TypeName = nameof(ActDatabase);
+        private static readonly ILogSupport _log = ServiceContainer.Current.Get<ILogSupport>();
+        private readonly ActDatabaseConfiguration.DatabaseEntry _entry;
+        private readonly CancellationTokenSource _cancellation = new CancellationTokenSource();
 
         public ActDatabase(ActDatabaseConfiguration.DatabaseEntry entry, ActDatabaseConfiguration configuration)
         {
-            this.entry = entry;
+            _entry = entry;
             Configuration = configuration;
             Contacts = new ContactService(this);
             Activities = new ActivityService(this);
@@ -25,12 +27,12 @@ namespace ActOutlookAddIn.Services
             Users = new UserService(this);
         }
 
-        public string Name => entry.Name;
-        public bool IsPrimary => entry.IsPrimary;
+        public string Name => _entry.Name;
+        public bool IsPrimary => _entry.IsPrimary;
         public ActDatabaseConfiguration Configuration { get; }
         public ActWebApiClient Api { get; private set; } = new ActWebApiClient(null);
         public bool Connected => Api.Connected;
-        public CancellationToken CancellationToken => cancellation.Token;
+        public CancellationToken CancellationToken => _cancellation.Token;
         public IContactService Contacts { get; }
         public IActivityService Activities { get; }
         public PreferenceService Preferences { get; }
@@ -43,14 +45,14 @@ namespace ActOutlookAddIn.Services
                 return true;
             try
             {
-                Api = new ActWebApiClient(new ActDataStore(entry.DataFile));
-                Api.Connect(entry.User, entry.Password);
+                Api = new ActWebApiClient(new ActDataStore(_entry.DataFile));
+                Api.Connect(_entry.User, _entry.Password);
                 Preferences.Refresh();
                 Preferences.SetRecordingOptions();
             }
             catch (Exception ex)
             {
-                ServiceContainer.Logger.LogError(ex, "Connect " + Name);
+                _log.LogError(ex, TypeName + "_Connect " + Name);
             }
             return Connected;
         }
@@ -65,25 +67,27 @@ namespace ActOutlookAddIn.Services
 
     public class UserService
     {
-        private readonly ActDatabase database;
+        private readonly ActDatabase _database;
 
         public UserService(ActDatabase database)
         {
-            this.database = database;
+            _database = database;
         }
 
         /// <summary>The logged-on user (an empty one while not connected).</summary>
-        public User CurrentUserInfo => database.Api.CurrentUser ?? new User();
+        public User CurrentUserInfo => _database.Api.CurrentUser ?? new User();
     }
 
     /// <summary>The preferences of the database by key, and the sent-mail recording options read from them.</summary>
     public class PreferenceService
     {
-        private readonly ActDatabase database;
+        private const string TypeName = nameof(PreferenceService);
+        private static readonly ILogSupport _log = ServiceContainer.Current.Get<ILogSupport>();
+        private readonly ActDatabase _database;
 
         public PreferenceService(ActDatabase database)
         {
-            this.database = database;
+            _database = database;
         }
 
         public Dictionary<string, Preference> Preferences { get; private set; } = new Dictionary<string, Preference>();
@@ -95,14 +99,14 @@ namespace ActOutlookAddIn.Services
 
         internal void Refresh()
         {
-            if (database.Connected)
-                Preferences = database.Api.GetPreferences();
+            if (_database.Connected)
+                Preferences = _database.Api.GetPreferences();
         }
 
         /// <summary>Reads the sent-mail recording options from the preferences.</summary>
         public void SetRecordingOptions()
         {
-            OptionsWrapper options = new OptionsWrapper(database);
+            var options = new OptionsWrapper(_database);
             HistoryRecordOption = (int)options.AASentHistoryType;
             IsHistoryPrivate = options.AASentHistoryIsPrivate;
         }
@@ -110,21 +114,21 @@ namespace ActOutlookAddIn.Services
         /// <summary>Stores the changes; the answer lists them under EDITED, ADDED and FAILED.</summary>
         public Task<Dictionary<string, List<KeyValuePair<string, string>>>> SetPreferences(List<KeyValuePair<string, string>> changes)
         {
-            Dictionary<string, List<KeyValuePair<string, string>>> result = new Dictionary<string, List<KeyValuePair<string, string>>>
+            var result = new Dictionary<string, List<KeyValuePair<string, string>>>
             {
                 { "EDITED", new List<KeyValuePair<string, string>>() },
                 { "ADDED", new List<KeyValuePair<string, string>>() },
                 { "FAILED", new List<KeyValuePair<string, string>>() },
             };
-            foreach (KeyValuePair<string, string> change in changes)
+            foreach (var change in changes)
             {
                 try
                 {
-                    result[database.Api.SetPreference(change.Key, change.Value) ? "EDITED" : "ADDED"].Add(change);
+                    result[_database.Api.SetPreference(change.Key, change.Value) ? "EDITED" : "ADDED"].Add(change);
                 }
                 catch (Exception ex)
                 {
-                    ServiceContainer.Logger.LogError(ex, "SetPreferences");
+                    _log.LogError(ex, TypeName + "_SetPreferences");
                     result["FAILED"].Add(change);
                 }
             }

@@ -31,11 +31,11 @@ namespace ActOutlookAddIn
 
         public static ActDatabaseConfiguration Load()
         {
-            ActDatabaseConfiguration configuration = new ActDatabaseConfiguration();
+            var configuration = new ActDatabaseConfiguration();
             if (!File.Exists(FileName))
                 return configuration;
-            string folder = Path.GetDirectoryName(FileName);
-            foreach (XElement database in XDocument.Load(FileName).Root.Elements("Database"))
+            var folder = Path.GetDirectoryName(FileName);
+            foreach (var database in XDocument.Load(FileName).Root.Elements("Database"))
                 configuration.Databases.Add(new DatabaseEntry
                 {
                     Name = (string)database.Attribute("Name"),

@@ -21,12 +21,12 @@ namespace ActOutlookAddIn.Services
     /// <summary>The databases of the configuration: the primary one records e-mail, the active one serves the ribbon.</summary>
     public class ActDatabaseService : IActDatabaseService
     {
-        private readonly List<ActDatabase> databases = new List<ActDatabase>();
+        private readonly List<ActDatabase> _databases = new List<ActDatabase>();
 
         public event EventHandler ActiveDatabaseChanged;
 
-        public IEnumerable<ActDatabase> Databases => databases;
-        public ActDatabase PrimaryDatabase => databases.FirstOrDefault(d => d.IsPrimary) ?? databases.FirstOrDefault();
+        public IEnumerable<ActDatabase> Databases => _databases;
+        public ActDatabase PrimaryDatabase => _databases.FirstOrDefault(d => d.IsPrimary) ?? _databases.FirstOrDefault();
         public ActDatabase ActiveDatabase { get; private set; }
         public TaskScheduler Scheduler { get; set; }
         public Dispatcher Dispatcher { get; set; }
@@ -34,10 +34,10 @@ namespace ActOutlookAddIn.Services
         /// <summary>Reads the configured databases; the primary one starts active.</summary>
         public void Initalize()
         {
-            ActDatabaseConfiguration configuration = AddinAPIHelper.ApiConfiguration ?? ActDatabaseConfiguration.Load();
+            var configuration = AddinAPIHelper.ApiConfiguration ?? ActDatabaseConfiguration.Load();
             AddinAPIHelper.ApiConfiguration = configuration;
-            databases.Clear();
-            databases.AddRange(configuration.Databases.Select(d => new ActDatabase(d, configuration)));
+            _databases.Clear();
+            _databases.AddRange(configuration.Databases.Select(d => new ActDatabase(d, configuration)));
             ActiveDatabase = PrimaryDatabase;
         }
 
@@ -47,10 +47,10 @@ namespace ActOutlookAddIn.Services
         {
             return Task.Factory.StartNew(() =>
             {
-                ActDatabase database = databases.FirstOrDefault(d => d.Name == name);
+                var database = _databases.FirstOrDefault(d => d.Name == name);
                 if (database == null)
                     return false;
-                bool connected = database.Connect();
+                var connected = database.Connect();
                 ActiveDatabase = database;
                 ActiveDatabaseChanged?.Invoke(this, EventArgs.Empty);
                 return connected;

@@ -20,18 +20,18 @@ namespace ActOutlookAddIn.Services
     /// <summary>Histories and activities of a database.</summary>
     public class ActivityService : IActivityService
     {
-        private readonly ActDatabase database;
+        private readonly ActDatabase _database;
 
         public ActivityService(ActDatabase database)
         {
-            this.database = database;
+            _database = database;
         }
 
         public List<ActivityType> ActivityTypes { get; private set; } = new List<ActivityType>();
 
         public Task<bool> CacheActivityTypes()
         {
-            ActivityTypes = database.Api.GetActivityTypes();
+            ActivityTypes = _database.Api.GetActivityTypes();
             return Task.FromResult(ActivityTypes.Count > 0);
         }
 
@@ -43,10 +43,10 @@ namespace ActOutlookAddIn.Services
         /// <summary>One history of the mail on the contacts, as much of it as the option records; null when nothing is recorded.</summary>
         public Task<string> AddContactHistory(List<EmbeddedContact> contacts, OutlookApplication.MailItemData mailData, HistoryEmailRecordingOption option, OptionsWrapper options, bool isPrivate, bool received)
         {
-            List<EmbeddedContact> distinct = contacts.Where(c => !string.IsNullOrEmpty(c.Id)).GroupBy(c => c.Id).Select(g => g.First()).ToList();
+            var distinct = contacts.Where(c => !string.IsNullOrEmpty(c.Id)).GroupBy(c => c.Id).Select(g => g.First()).ToList();
             if (option <= HistoryEmailRecordingOption.None || distinct.Count == 0)
                 return Task.FromResult<string>(null);
-            History history = new History
+            var history = new History
             {
                 Subject = mailData.Subject,
                 Details = option >= HistoryEmailRecordingOption.SubjectAndBody ? mailData.PlainTextBody : string.Empty,
@@ -57,22 +57,22 @@ namespace ActOutlookAddIn.Services
             };
             if (option == HistoryEmailRecordingOption.SubjectBodyAndAttachments && options.AdminAllowEmailAttachments && File.Exists(mailData.MSGFileName))
                 history.Attachments.Add(mailData.MSGFileName);
-            return Task.FromResult(database.Api.AddHistory(history));
+            return Task.FromResult(_database.Api.AddHistory(history));
         }
 
-        public Task<string> AddActivityOccurrence(ActivityOccurrence activity) => Task.FromResult(database.Api.AddActivity(activity));
+        public Task<string> AddActivityOccurrence(ActivityOccurrence activity) => Task.FromResult(_database.Api.AddActivity(activity));
 
         /// <summary>An activity for an accepted appointment, with the contacts of its attendees, unless the preference says none.</summary>
         public bool CreateActivity(Outlook.AppointmentItem appointment, OptionsWrapper options)
         {
             if (options.AppointmentEditCreateOptions == AppointmentEditCreateOption.None)
                 return false;
-            List<string> emails = OutlookApplication.DeconstructRecipients(appointment.Recipients).Select(r => r.EmailAddress).ToList();
+            var emails = OutlookApplication.DeconstructRecipients(appointment.Recipients).Select(r => r.EmailAddress).ToList();
             emails.Add(appointment.GetOrganizer().Address);
-            IContactService contactService = database.Contacts;
-            List<Contact> contacts = contactService.GetContactsFromEmail(emails, contactService.EmailFields().Result).Result;
-            ActivityType meeting = database.Api.GetActivityTypes().FirstOrDefault(t => t.Name == "Meeting");
-            ActivityOccurrence activity = new ActivityOccurrence
+            var contactService = _database.Contacts;
+            var contacts = contactService.GetContactsFromEmail(emails, contactService.EmailFields().Result).Result;
+            var meeting = _database.Api.GetActivityTypes().FirstOrDefault(t => t.Name == "Meeting");
+            var activity = new ActivityOccurrence
             {
                 ActivityTypeId = meeting?.Id,
                 ActivityTypeName = meeting?.Name ?? "Meeting",
@@ -87,8 +87,8 @@ namespace ActOutlookAddIn.Services
                 ActivityPriorityName = "Medium",
                 Contacts = contacts.GroupBy(c => c.Id).Select(g => new EmbeddedActivityContact { Id = g.Key, DisplayName = g.First().FullName }).ToList(),
             };
-            string id = database.Api.AddActivity(activity);
-            ServiceContainer.Current.Get<IAppointmentWatcher>()?.Watch(appointment.EntryID, database, id);
+            var id = _database.Api.AddActivity(activity);
+            ServiceContainer.Current.Get<IAppointmentWatcher>()?.Watch(appointment.EntryID, _database, id);
             return id != null;
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Act.WebAPI;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace ActOutlookAddIn.Services
@@ -13,20 +14,22 @@ namespace ActOutlookAddIn.Services
 
     public class AppointmentWatcher : IAppointmentWatcher
     {
-        private readonly Dictionary<string, KeyValuePair<ActDatabase, string>> watched = new Dictionary<string, KeyValuePair<ActDatabase, string>>();
+        private const string TypeName = nameof(AppointmentWatcher);
+        private static readonly ILogSupport _log = ServiceContainer.Current.Get<ILogSupport>();
+        private readonly Dictionary<string, KeyValuePair<ActDatabase, string>> _watched = new Dictionary<string, KeyValuePair<ActDatabase, string>>();
 
         public void Watch(string entryId, ActDatabase database, string activityId)
         {
-            lock (watched)
-                watched[entryId] = new KeyValuePair<ActDatabase, string>(database, activityId);
+            lock (_watched)
+                _watched[entryId] = new KeyValuePair<ActDatabase, string>(database, activityId);
         }
 
         /// <summary>Removes the activities whose appointments the session no longer holds.</summary>
         public void ScanForDeletes(Outlook.Application application)
         {
-            lock (watched)
+            lock (_watched)
             {
-                foreach (string entryId in new List<string>(watched.Keys))
+                foreach (var entryId in new List<string>(_watched.Keys))
                 {
                     try
                     {
@@ -34,10 +37,10 @@ namespace ActOutlookAddIn.Services
                     }
                     catch (COMException)
                     {
-                        KeyValuePair<ActDatabase, string> activity = watched[entryId];
+                        var activity = _watched[entryId];
                         activity.Key.Api.RemoveActivity(activity.Value);
-                        watched.Remove(entryId);
-                        ServiceContainer.Logger.LogDebug($"ScanForDeletes: appointment {entryId} deleted, activity {activity.Value} removed");
+                        _watched.Remove(entryId);
+                        _log.LogDebug($"{TypeName}_ScanForDeletes: appointment {entryId} deleted, activity {activity.Value} removed");
                     }
                 }
             }

@@ -18,26 +18,26 @@ namespace ActOutlookAddIn.Services
     /// <summary>Contacts of a database, matched on every e-mail field.</summary>
     public class ContactService : IContactService
     {
-        private readonly ActDatabase database;
+        private readonly ActDatabase _database;
 
         public ContactService(ActDatabase database)
         {
-            this.database = database;
+            _database = database;
         }
 
-        public Task<string> AddContact(Contact contact) => Task.FromResult(database.Api.AddContact(contact));
+        public Task<string> AddContact(Contact contact) => Task.FromResult(_database.Api.AddContact(contact));
 
-        public async Task<List<string>> EmailFields() => (await GetContactEmailFields(database.CancellationToken)).Select(f => f.name).ToList();
+        public async Task<List<string>> EmailFields() => (await GetContactEmailFields(_database.CancellationToken)).Select(f => f.name).ToList();
 
-        public Task<List<ContactField>> GetContactEmailFields(CancellationToken cancellationToken) => Task.FromResult(database.Api.GetContactEmailFields());
+        public Task<List<ContactField>> GetContactEmailFields(CancellationToken cancellationToken) => Task.FromResult(_database.Api.GetContactEmailFields());
 
         /// <summary>The contacts with this address, or null when there is none.</summary>
         public Task<List<Contact>> GetContactFromEmail(string email, List<string> fields)
         {
-            List<Contact> found = database.Api.FindContactsByEmail(new[] { email }, fields);
+            var found = _database.Api.FindContactsByEmail(new[] { email }, fields);
             return Task.FromResult(found.Count > 0 ? found : null);
         }
 
-        public Task<List<Contact>> GetContactsFromEmail(List<string> emails, List<string> fields) => Task.FromResult(database.Api.FindContactsByEmail(emails.Distinct(), fields));
+        public Task<List<Contact>> GetContactsFromEmail(List<string> emails, List<string> fields) => Task.FromResult(_database.Api.FindContactsByEmail(emails.Distinct(), fields));
     }
 }

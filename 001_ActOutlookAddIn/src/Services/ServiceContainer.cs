@@ -10,7 +10,7 @@ namespace ActOutlookAddIn.Services
     /// </summary>
     public class ServiceContainer
     {
-        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+        private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
 
         public static ServiceContainer Current { get; } = new ServiceContainer();
 
@@ -26,14 +26,14 @@ namespace ActOutlookAddIn.Services
 
         public T Get<T>() where T : class
         {
-            lock (services)
-                return services.TryGetValue(typeof(T), out object service) ? (T)service : null;
+            lock (_services)
+                return _services.TryGetValue(typeof(T), out object service) ? (T)service : null;
         }
 
         public void RegisterInstance<T>(T instance) where T : class
         {
-            lock (services)
-                services[typeof(T)] = instance;
+            lock (_services)
+                _services[typeof(T)] = instance;
         }
 
         /// <summary>Registers the services that follow the mail client: the appointment watcher.</summary>

@@ -17,9 +17,9 @@ namespace RallaRix.Resources
             }
         }
 
-        internal static string WebServiceCanNotBeReachedError => ResourceManager.GetString("WebServiceCanNotBeReachedError");
-        internal static string ACTShortName => ResourceManager.GetString("ACTShortName");
-        internal static string ProgressLabel => ResourceManager.GetString("ProgressLabel");
-        internal static string ProgressCaption => ResourceManager.GetString("ProgressCaption");
+        internal static string WebServiceCanNotBeReachedError { get { return ResourceManager.GetString("WebServiceCanNotBeReachedError"); } }
+        internal static string ACTShortName { get { return ResourceManager.GetString("ACTShortName"); } }
+        internal static string ProgressLabel { get { return ResourceManager.GetString("ProgressLabel"); } }
+        internal static string ProgressCaption { get { return ResourceManager.GetString("ProgressCaption"); } }
     }
 }

@@ -28,7 +28,8 @@ namespace Act.Outlook.Service.Shared
 
         protected void OnDefaultDatabaseChanged()
         {
-            DefaultDatabaseChanged?.Invoke(this, EventArgs.Empty);
+            if (DefaultDatabaseChanged != null)
+                DefaultDatabaseChanged(this, EventArgs.Empty);
         }
 
         public static RegistryKey OpenCreateKey(RegistryKey root, string key)
@@ -45,14 +46,15 @@ namespace Act.Outlook.Service.Shared
         public static void LogMessage(LogInfo logInfo)
         {
             ILoggingService logging = Services.GetServiceProvider().GetService(typeof(ILoggingService)) as ILoggingService;
-            logging?.LogMessage(logInfo);
+            if (logging != null)
+                logging.LogMessage(logInfo);
         }
 
         private T Get<T>(string name, T defaultValue)
         {
             using (RegistryKey key = OpenCreateKey(rootKey, RegistryKey))
             {
-                object value = key?.GetValue(name);
+                object value = key == null ? null : key.GetValue(name);
                 if (value == null)
                     return defaultValue;
                 try
@@ -76,36 +78,36 @@ namespace Act.Outlook.Service.Shared
             }
         }
 
-        public double QueueRetryInterval { get => Get(nameof(QueueRetryInterval), 60000d); set => Set(nameof(QueueRetryInterval), value); }
-        public double QueueStartDelayInterval { get => Get(nameof(QueueStartDelayInterval), 30000d); set => Set(nameof(QueueStartDelayInterval), value); }
-        public int SuccessLogFileDeleteInterval { get => Get(nameof(SuccessLogFileDeleteInterval), 30); set => Set(nameof(SuccessLogFileDeleteInterval), value); }
-        public int ErrorLogFileDeleteInterval { get => Get(nameof(ErrorLogFileDeleteInterval), 30); set => Set(nameof(ErrorLogFileDeleteInterval), value); }
-        public bool NotifyNewMessages { get => Get(nameof(NotifyNewMessages), true); set => Set(nameof(NotifyNewMessages), value); }
-        public int SuccessLogPurgeFrequency { get => Get(nameof(SuccessLogPurgeFrequency), 7); set => Set(nameof(SuccessLogPurgeFrequency), value); }
-        public int ErrorLogPurgeFrequency { get => Get(nameof(ErrorLogPurgeFrequency), 7); set => Set(nameof(ErrorLogPurgeFrequency), value); }
-        public RecordHistoryOption DefaultSendRecordHistoryOption { get => Get(nameof(DefaultSendRecordHistoryOption), default(RecordHistoryOption)); set => Set(nameof(DefaultSendRecordHistoryOption), value); }
-        public RecordHistoryOption DefaultReceiveRecordHistoryOption { get => Get(nameof(DefaultReceiveRecordHistoryOption), default(RecordHistoryOption)); set => Set(nameof(DefaultReceiveRecordHistoryOption), value); }
-        public RecordHistoryOption DefaultAttachRecordHistoryOption { get => Get(nameof(DefaultAttachRecordHistoryOption), default(RecordHistoryOption)); set => Set(nameof(DefaultAttachRecordHistoryOption), value); }
-        public HistoryFormatOptions FormatSendOption { get => Get(nameof(FormatSendOption), default(HistoryFormatOptions)); set => Set(nameof(FormatSendOption), value); }
-        public HistoryFormatOptions FormatReceiveOption { get => Get(nameof(FormatReceiveOption), default(HistoryFormatOptions)); set => Set(nameof(FormatReceiveOption), value); }
-        public HistoryFormatOptions FormatAttachOption { get => Get(nameof(FormatAttachOption), default(HistoryFormatOptions)); set => Set(nameof(FormatAttachOption), value); }
-        public bool HistorySendPrivateOption { get => Get(nameof(HistorySendPrivateOption), false); set => Set(nameof(HistorySendPrivateOption), value); }
-        public bool HistoryReceivePrivateOption { get => Get(nameof(HistoryReceivePrivateOption), false); set => Set(nameof(HistoryReceivePrivateOption), value); }
-        public bool HistoryAttachPrivateOption { get => Get(nameof(HistoryAttachPrivateOption), false); set => Set(nameof(HistoryAttachPrivateOption), value); }
-        public bool HistoryNotifyOfUnmatchedContacts { get => Get(nameof(HistoryNotifyOfUnmatchedContacts), true); set => Set(nameof(HistoryNotifyOfUnmatchedContacts), value); }
-        public bool AutoConfigDBOnUserNameChange { get => Get(nameof(AutoConfigDBOnUserNameChange), false); set => Set(nameof(AutoConfigDBOnUserNameChange), value); }
-        public int WriteToEventLogEveryXErrors { get => Get(nameof(WriteToEventLogEveryXErrors), 10); set => Set(nameof(WriteToEventLogEveryXErrors), value); }
-        public bool WriteToEventLogOnRecordError { get => Get(nameof(WriteToEventLogOnRecordError), true); set => Set(nameof(WriteToEventLogOnRecordError), value); }
-        public bool ExcludeMyRecordOption_QuickAttach { get => Get(nameof(ExcludeMyRecordOption_QuickAttach), false); set => Set(nameof(ExcludeMyRecordOption_QuickAttach), value); }
-        public bool ExcludeMyRecordOption_AutoAttach { get => Get(nameof(ExcludeMyRecordOption_AutoAttach), false); set => Set(nameof(ExcludeMyRecordOption_AutoAttach), value); }
-        public bool HistoryCreateContactsOption { get => Get(nameof(HistoryCreateContactsOption), false); set => Set(nameof(HistoryCreateContactsOption), value); }
-        public QuickAttachContactType QuickAttachContactType { get => Get(nameof(QuickAttachContactType), default(QuickAttachContactType)); set => Set(nameof(QuickAttachContactType), value); }
-        public int BumpItemsFromQueueMaxDays { get => Get(nameof(BumpItemsFromQueueMaxDays), 30); set => Set(nameof(BumpItemsFromQueueMaxDays), value); }
-        public int NewMessagesTimeInterval { get => Get(nameof(NewMessagesTimeInterval), 5); set => Set(nameof(NewMessagesTimeInterval), value); }
-        public int ErrorMessagesTimeInterval { get => Get(nameof(ErrorMessagesTimeInterval), 5); set => Set(nameof(ErrorMessagesTimeInterval), value); }
-        public OutlookInvitationAlarmsOptions OutlookInvitationAlarmsOption { get => Get(nameof(OutlookInvitationAlarmsOption), default(OutlookInvitationAlarmsOptions)); set => Set(nameof(OutlookInvitationAlarmsOption), value); }
-        public OutlookInvitationCreateActivityOptions OutlookInvitationCreateActivityOption { get => Get(nameof(OutlookInvitationCreateActivityOption), default(OutlookInvitationCreateActivityOptions)); set => Set(nameof(OutlookInvitationCreateActivityOption), value); }
-        public bool IsOutlookInvitationCreateContacts { get => Get(nameof(IsOutlookInvitationCreateContacts), false); set => Set(nameof(IsOutlookInvitationCreateContacts), value); }
+        public double QueueRetryInterval { get { return Get("QueueRetryInterval", 60000d); } set { Set("QueueRetryInterval", value); } }
+        public double QueueStartDelayInterval { get { return Get("QueueStartDelayInterval", 30000d); } set { Set("QueueStartDelayInterval", value); } }
+        public int SuccessLogFileDeleteInterval { get { return Get("SuccessLogFileDeleteInterval", 30); } set { Set("SuccessLogFileDeleteInterval", value); } }
+        public int ErrorLogFileDeleteInterval { get { return Get("ErrorLogFileDeleteInterval", 30); } set { Set("ErrorLogFileDeleteInterval", value); } }
+        public bool NotifyNewMessages { get { return Get("NotifyNewMessages", true); } set { Set("NotifyNewMessages", value); } }
+        public int SuccessLogPurgeFrequency { get { return Get("SuccessLogPurgeFrequency", 7); } set { Set("SuccessLogPurgeFrequency", value); } }
+        public int ErrorLogPurgeFrequency { get { return Get("ErrorLogPurgeFrequency", 7); } set { Set("ErrorLogPurgeFrequency", value); } }
+        public RecordHistoryOption DefaultSendRecordHistoryOption { get { return Get("DefaultSendRecordHistoryOption", default(RecordHistoryOption)); } set { Set("DefaultSendRecordHistoryOption", value); } }
+        public RecordHistoryOption DefaultReceiveRecordHistoryOption { get { return Get("DefaultReceiveRecordHistoryOption", default(RecordHistoryOption)); } set { Set("DefaultReceiveRecordHistoryOption", value); } }
+        public RecordHistoryOption DefaultAttachRecordHistoryOption { get { return Get("DefaultAttachRecordHistoryOption", default(RecordHistoryOption)); } set { Set("DefaultAttachRecordHistoryOption", value); } }
+        public HistoryFormatOptions FormatSendOption { get { return Get("FormatSendOption", default(HistoryFormatOptions)); } set { Set("FormatSendOption", value); } }
+        public HistoryFormatOptions FormatReceiveOption { get { return Get("FormatReceiveOption", default(HistoryFormatOptions)); } set { Set("FormatReceiveOption", value); } }
+        public HistoryFormatOptions FormatAttachOption { get { return Get("FormatAttachOption", default(HistoryFormatOptions)); } set { Set("FormatAttachOption", value); } }
+        public bool HistorySendPrivateOption { get { return Get("HistorySendPrivateOption", false); } set { Set("HistorySendPrivateOption", value); } }
+        public bool HistoryReceivePrivateOption { get { return Get("HistoryReceivePrivateOption", false); } set { Set("HistoryReceivePrivateOption", value); } }
+        public bool HistoryAttachPrivateOption { get { return Get("HistoryAttachPrivateOption", false); } set { Set("HistoryAttachPrivateOption", value); } }
+        public bool HistoryNotifyOfUnmatchedContacts { get { return Get("HistoryNotifyOfUnmatchedContacts", true); } set { Set("HistoryNotifyOfUnmatchedContacts", value); } }
+        public bool AutoConfigDBOnUserNameChange { get { return Get("AutoConfigDBOnUserNameChange", false); } set { Set("AutoConfigDBOnUserNameChange", value); } }
+        public int WriteToEventLogEveryXErrors { get { return Get("WriteToEventLogEveryXErrors", 10); } set { Set("WriteToEventLogEveryXErrors", value); } }
+        public bool WriteToEventLogOnRecordError { get { return Get("WriteToEventLogOnRecordError", true); } set { Set("WriteToEventLogOnRecordError", value); } }
+        public bool ExcludeMyRecordOption_QuickAttach { get { return Get("ExcludeMyRecordOption_QuickAttach", false); } set { Set("ExcludeMyRecordOption_QuickAttach", value); } }
+        public bool ExcludeMyRecordOption_AutoAttach { get { return Get("ExcludeMyRecordOption_AutoAttach", false); } set { Set("ExcludeMyRecordOption_AutoAttach", value); } }
+        public bool HistoryCreateContactsOption { get { return Get("HistoryCreateContactsOption", false); } set { Set("HistoryCreateContactsOption", value); } }
+        public QuickAttachContactType QuickAttachContactType { get { return Get("QuickAttachContactType", default(QuickAttachContactType)); } set { Set("QuickAttachContactType", value); } }
+        public int BumpItemsFromQueueMaxDays { get { return Get("BumpItemsFromQueueMaxDays", 30); } set { Set("BumpItemsFromQueueMaxDays", value); } }
+        public int NewMessagesTimeInterval { get { return Get("NewMessagesTimeInterval", 5); } set { Set("NewMessagesTimeInterval", value); } }
+        public int ErrorMessagesTimeInterval { get { return Get("ErrorMessagesTimeInterval", 5); } set { Set("ErrorMessagesTimeInterval", value); } }
+        public OutlookInvitationAlarmsOptions OutlookInvitationAlarmsOption { get { return Get("OutlookInvitationAlarmsOption", default(OutlookInvitationAlarmsOptions)); } set { Set("OutlookInvitationAlarmsOption", value); } }
+        public OutlookInvitationCreateActivityOptions OutlookInvitationCreateActivityOption { get { return Get("OutlookInvitationCreateActivityOption", default(OutlookInvitationCreateActivityOptions)); } set { Set("OutlookInvitationCreateActivityOption", value); } }
+        public bool IsOutlookInvitationCreateContacts { get { return Get("IsOutlookInvitationCreateContacts", false); } set { Set("IsOutlookInvitationCreateContacts", value); } }
 
         public virtual void Dispose()
         {

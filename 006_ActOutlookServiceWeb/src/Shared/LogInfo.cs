@@ -14,8 +14,8 @@ namespace Act.Outlook.Service.Shared
             EntryType = entryType;
         }
 
-        public string Message { get; }
-        public string Source { get; }
-        public EventLogEntryType EntryType { get; }
+        public string Message { get; private set; }
+        public string Source { get; private set; }
+        public EventLogEntryType EntryType { get; private set; }
     }
 }
