@@ -88,16 +88,15 @@ namespace ActTests
             string pad = System.IO.Path.Combine(Repo.Root, "examples", "addressbook", "Sales.pad");
             string[] paths = { pad }, users = { "chris" }, passwords = { "secret" };
             // A PAD file that can't be read is reported and the dialog stays with the user's rows.
-            int refused = 0;
-            UiHelper.Answering(f => f is ABConfigWeb && refused > 0 && ++refused > 3, f =>
+            UiHelper.AnsweringAfterRefusal(f => f is ABConfigWeb, f =>
+            {
+                UiHelper.Find<TextBox>(f, pad).Text = pad + ".missing";
+                UiHelper.Find<Button>(f, "OK").PerformClick();
+            }, f =>
             {
                 UiHelper.Find<TextBox>(f, pad + ".missing").Text = pad;
                 UiHelper.Find<Button>(f, "OK").PerformClick();
-            }, () => UiHelper.Answering(f => f is ABConfigWeb && refused == 0, f =>
-            {
-                UiHelper.Find<TextBox>(f, pad).Text = pad + ".missing";
-                UiHelper.Answering(m => m.GetType().Name == "MessageBoxForm", m => { refused = 1; m.Close(); }, () => UiHelper.Find<Button>(f, "OK").PerformClick());
-            }, () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords)));
+            }, () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords));
 
             Assert.Equal(new[] { pad, "", "" }, paths);
             IDatabaseInfo book = ((IOutlookAddressBookService)Services.GetServiceProvider().GetService(typeof(IOutlookAddressBookService))).AddressBooks.Single();

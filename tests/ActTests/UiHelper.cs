@@ -40,6 +40,15 @@ namespace ActTests
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
         }
+
+        /// <summary>Runs action; on the first matching form, refuse does something that the form answers
+        /// with a message box (closed here); once the form is still open a few ticks later, answer runs.</summary>
+        public static void AnsweringAfterRefusal(Func<Form, bool> match, Action<Form> refuse, Action<Form> answer, Action action)
+        {
+            int refused = 0;
+            Answering(f => match(f) && refused > 0 && ++refused > 3, answer, () => Answering(f => match(f) && refused == 0,
+                f => Answering(m => m.GetType().Name == "MessageBoxForm", m => { refused = 1; m.Close(); }, () => refuse(f)), action));
+        }
     }
 }
 

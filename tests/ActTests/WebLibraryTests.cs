@@ -113,8 +113,7 @@ namespace ActTests
 
             OutlookContact[] chosen = null;
             // OK with nothing ticked is refused and the dialog stays.
-            int refused = 0;
-            UiHelper.Answering(f => f is SelectContactsDialog && refused > 0 && ++refused > 3, f =>
+            UiHelper.AnsweringAfterRefusal(f => f is SelectContactsDialog, f => UiHelper.Find<Button>(f, "OK").PerformClick(), f =>
             {
                 UiHelper.Find<TextBox>(f).Text = "lee";
                 UiHelper.Find<Button>(f, "&Search").PerformClick();
@@ -122,9 +121,7 @@ namespace ActTests
                 list.SetItemChecked(list.Items.Count - 1, true);
                 UiHelper.Find<CheckBox>(f).Checked = true;
                 UiHelper.Find<Button>(f, "OK").PerformClick();
-            }, () => UiHelper.Answering(f => f is SelectContactsDialog && refused == 0, f =>
-                UiHelper.Answering(m => m.GetType().Name == "MessageBoxForm", m => { refused = 1; m.Close(); }, () => UiHelper.Find<Button>(f, "OK").PerformClick()),
-                () => chosen = new WebServiceHelper().GetContacts(null, sales, null, false, ref item, ref makePrivate)));
+            }, () => chosen = new WebServiceHelper().GetContacts(null, sales, null, false, ref item, ref makePrivate));
             Assert.Equal(new[] { "Carla Diaz" }, chosen.Select(c => c.Name));
             Assert.Equal("Sales", item.Database);
             Assert.True(makePrivate);
