@@ -43,7 +43,7 @@ namespace RallaRix
                 Button browse = new Button { Left = 274, Top = top - 1, Width = 28, Text = "..." };
                 browse.Click += (s, e) => Browse(row);
                 Controls.AddRange(new Control[] { new Label { Left = 10, Top = top + 3, Width = 20, Text = (i + 1).ToString() }, padFiles[i], browse, users[i], this.passwords[i] });
-                Load(i, databasePaths, usernames, passwords);
+                FillRow(i, databasePaths, usernames, passwords);
             }
             Button ok = new Button { Left = 384, Top = 130, Text = "OK" };
             Button cancel = new Button { Left = 465, Top = 130, Text = "Cancel", DialogResult = DialogResult.Cancel };
@@ -66,7 +66,7 @@ namespace RallaRix
         }
 
         /// <summary>Fills a row from the caller's arrays, else from the registry.</summary>
-        private void Load(int i, string[] databasePaths, string[] usernames, string[] passwords)
+        private void FillRow(int i, string[] databasePaths, string[] usernames, string[] passwords)
         {
             if (!string.IsNullOrEmpty(databasePaths[i]))
             {
@@ -94,19 +94,26 @@ namespace RallaRix
 
         private void Save(string[] databasePaths, string[] usernames, string[] passwords)
         {
+            // Every PAD file opens before anything is written, so a bad one leaves all rows as they were.
+            PADFile[] opened = new PADFile[BOOKS];
+            for (int i = 0; i < BOOKS; i++)
+            {
+                if (padFiles[i].Text.Trim().Length == 0) continue;
+                opened[i] = new PADFile();
+                opened[i].OpenPAD(padFiles[i].Text.Trim());
+            }
             using (RegistryKey books = Registry.CurrentUser.CreateSubKey(ADDRESS_BOOKS_KEY))
             {
                 for (int i = 0; i < BOOKS; i++)
                 {
                     string pad = padFiles[i].Text.Trim();
-                    if (pad.Length == 0)
+                    PADFile padFile = opened[i];
+                    if (padFile == null)
                     {
                         books.DeleteSubKeyTree((i + 1).ToString(), false);
                     }
                     else
                     {
-                        PADFile padFile = new PADFile();
-                        padFile.OpenPAD(pad);
                         using (RegistryKey book = books.CreateSubKey((i + 1).ToString()))
                         {
                             book.SetValue("padfile", pad);

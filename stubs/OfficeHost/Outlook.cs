@@ -449,7 +449,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class Inspector
     {
         public event InspectorEvents_10_CloseEventHandler Close;
-        public object CurrentItem { get; set; }    }
+    }
 
     public class Inspectors : IEnumerable
     {

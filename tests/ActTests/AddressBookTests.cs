@@ -87,20 +87,30 @@ namespace ActTests
         {
             string pad = System.IO.Path.Combine(Repo.Root, "examples", "addressbook", "Sales.pad");
             string[] paths = { pad }, users = { "chris" }, passwords = { "secret" };
-            // A PAD file that can't be read is reported and the dialog stays with the user's rows.
-            UiHelper.AnsweringAfterRefusal(f => f is ABConfigWeb, f =>
+            Action show = () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords);
+            // A PAD file that can't be read (row 2, the first empty box) is reported and the dialog stays with
+            // the user's rows; nothing is kept until every row reads, so Cancel then leaves all as it was.
+            Action<Form> refuse = f =>
             {
-                UiHelper.Find<TextBox>(f, pad).Text = pad + ".missing";
+                UiHelper.Find<TextBox>(f, "chris").Text = "nadia";
+                UiHelper.Find<TextBox>(f, "").Text = pad + ".missing";
                 UiHelper.Find<Button>(f, "OK").PerformClick();
-            }, f =>
+            };
+            UiHelper.AnsweringAfterRefusal(f => f is ABConfigWeb, refuse, f => UiHelper.Find<Button>(f, "Cancel").PerformClick(), show);
+            IOutlookAddressBookService service = (IOutlookAddressBookService)Services.GetServiceProvider().GetService(typeof(IOutlookAddressBookService));
+            Assert.Equal(new[] { "chris", null, null }, users);
+            Assert.Empty(service.AddressBooks);
+
+            UiHelper.AnsweringAfterRefusal(f => f is ABConfigWeb, refuse, f =>
             {
                 UiHelper.Find<TextBox>(f, pad + ".missing").Text = pad;
+                UiHelper.Find<TextBox>(f, "").Text = "nadia"; // row 2's user name
                 UiHelper.Find<Button>(f, "OK").PerformClick();
-            }, () => ((IWebAddressBook)new WebAddressBook()).ShowConfigDlg(0, ref paths, ref users, ref passwords));
-
-            Assert.Equal(new[] { pad, "", "" }, paths);
-            IDatabaseInfo book = ((IOutlookAddressBookService)Services.GetServiceProvider().GetService(typeof(IOutlookAddressBookService))).AddressBooks.Single();
-            Assert.Equal(new[] { pad, "SRV1", "Sales", "chris", "http://127.0.0.1:8790" }, new[] { book.PadFile, book.Host, book.Database, book.UserName, ((WebDatabaseInfo)book).Url });
+            }, show);
+            Assert.Equal(new[] { pad, pad, "" }, paths);
+            IDatabaseInfo book = service.AddressBooks.First();
+            Assert.Equal(2, service.AddressBooks.Count);
+            Assert.Equal(new[] { pad, "SRV1", "Sales", "nadia", "http://127.0.0.1:8790" }, new[] { book.PadFile, book.Host, book.Database, book.UserName, ((WebDatabaseInfo)book).Url });
             Assert.Equal("secret", new Act.Security.Cryptography.Security().Decrypt(book.Password));
         }
 
