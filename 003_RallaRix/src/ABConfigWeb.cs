@@ -98,9 +98,10 @@ namespace RallaRix
             PADFile[] opened = new PADFile[BOOKS];
             for (int i = 0; i < BOOKS; i++)
             {
-                if (padFiles[i].Text.Trim().Length == 0) continue;
+                string pad = padFiles[i].Text.Trim();
+                if (pad.Length == 0) continue;
                 opened[i] = new PADFile();
-                opened[i].OpenPAD(padFiles[i].Text.Trim());
+                opened[i].OpenPAD(pad);
             }
             using (RegistryKey books = Registry.CurrentUser.CreateSubKey(ADDRESS_BOOKS_KEY))
             {

@@ -108,8 +108,9 @@ namespace ActTests
                 UiHelper.Find<Button>(f, "OK").PerformClick();
             }, show);
             Assert.Equal(new[] { pad, pad, "" }, paths);
-            IDatabaseInfo book = service.AddressBooks.First();
-            Assert.Equal(2, service.AddressBooks.Count);
+            List<IDatabaseInfo> books = service.AddressBooks;
+            Assert.Equal(2, books.Count);
+            IDatabaseInfo book = books[0];
             Assert.Equal(new[] { pad, "SRV1", "Sales", "nadia", "http://127.0.0.1:8790" }, new[] { book.PadFile, book.Host, book.Database, book.UserName, ((WebDatabaseInfo)book).Url });
             Assert.Equal("secret", new Act.Security.Cryptography.Security().Decrypt(book.Password));
         }
