@@ -42,6 +42,7 @@ namespace Act.Outlook.Service.Web
                         return null;
 
                     imageIcon = new Icon(imageStream);
+                    imageStream.Dispose();
                 }
                 catch (Win32Exception)
                 {
@@ -94,6 +95,7 @@ namespace Act.Outlook.Service.Web
                             size = 100;
                             break;
                     }
+                    imageStream.Dispose();
                 }
                 else
                     throw new Exception(string.Format(strings.InvalidIconFile, imageName));

@@ -49,7 +49,7 @@ namespace Act.Outlook.Service.Web
             {
                 WebDatabaseInfoService dataSource = (WebDatabaseInfoService)serviceProvider.GetService(typeof(WebDatabaseInfoService));
                 string host, databaseName, user, password, url, virtualName;
-                using (RegistryKey key = rootKey.OpenSubKey(REGISTRY_KEY))
+                using (RegistryKey key = ConfigurationService.OpenCreateKey(rootKey, RegistryKey))
                 {
                     host = (string)key.GetValue("dbHost");
                     databaseName = (string)key.GetValue("dbName");

@@ -128,11 +128,11 @@ namespace Act.Outlook.Service.Web
         {
             if (DefaultDatabase)
             {
-                return string.Format(strings.WebDBInfoFormat, Url, Database);
+                return string.Format(strings.WebDBInfoFormatDefault, Url, Database);
             }
             else
             {
-                return string.Format(strings.WebDBInfoFormatDefault, Url, Database); ;
+                return string.Format(strings.WebDBInfoFormat, Url, Database); ;
             }
         }
 
@@ -194,7 +194,7 @@ namespace Act.Outlook.Service.Web
         /// <returns>Hash number.</returns>
         public override int GetHashCode()
         {
-            return (this.databaseHost.GetHashCode() ^ this.databaseName.GetHashCode()) ^ (this.userName.GetHashCode() ^ (this.password.GetHashCode() ^ this.url.GetHashCode()));
+            return (this.databaseHost.ToLower().GetHashCode() ^ this.databaseName.ToLower().GetHashCode()) ^ (this.userName.ToLower().GetHashCode() ^ (this.password.GetHashCode() ^ this.url.ToLower().GetHashCode()));
         }
 
         public string PadFile

@@ -86,10 +86,8 @@ namespace Act.Outlook.Service.Web
         private DRADEVANHistoryService GetWebService(string url)
         {
             if (webService == null)
-            {
                 webService = new DRADEVANHistoryService();
-                SetUrl(webService, url);
-            }
+            SetUrl(webService, url);
             return webService;
         }
 

@@ -22,6 +22,7 @@ namespace ActTests
         [Fact]
         public void ConfigurationReadsFallsBackStoresAndThrows()
         {
+            Registry.CurrentUser.DeleteSubKeyTree(ConfigKey); // nothing configured yet
             Assert.Throws<ConfigurationServiceNoAddressBooksException>(() => Config.Database);
 
             Book(1, "Sales", "chris", "secret");
@@ -60,6 +61,8 @@ namespace ActTests
             Assert.Equal("APFW", created.VirtualFolderName);
             Assert.False(created.DefaultDatabase);
             Assert.Equal("Sales", info.CurrentDatabaseInformation["database"]);
+            Assert.Contains(new WebDatabaseInfo("srv9", "OTHER", "Kim", "pw", false, "Host:1", "v"),
+                new HashSet<WebDatabaseInfo> { new WebDatabaseInfo("SRV9", "Other", "kim", "pw", true, "host:1", "V") });
         }
 
         [Fact]
@@ -80,9 +83,11 @@ namespace ActTests
         {
             Book(1, "Sales", "chris", "secret");
             Book(2, "Sales", "chris", "wrong");
+            Book(3, "Sales", "chris", "secret", url: "127.0.0.1:18791");
             WebServiceHelper helper = new WebServiceHelper();
             List<IDatabaseInfo> books = Service<IOutlookAddressBookService>().AddressBooks;
             Assert.True(helper.TestLogon((WebDatabaseInfo)books[0]));
+            Assert.Throws<System.Net.WebException>(() => helper.TestLogon((WebDatabaseInfo)books[2])); // each book's own address
             Assert.False(new WebServiceHelper().TestLogon((WebDatabaseInfo)books[1]));
 
             CreateContactRequest request = new CreateContactRequest { FullName = "Eve Park", bEmail = "eve@park.example" };
