@@ -148,8 +148,7 @@ namespace ActOutlookAddIn
             {
                 this._log.BeginMethod(this.TypeName, "SynchronizeNow_Click");
 
-                // The button is disabled only while StartSync runs. If StartSync throws, the
-                // button stays disabled.
+                // The button is disabled only while StartSync runs; a failure enables it again.
                 this.SynchronizeNow.Enabled = false;
                 var helper = new AddinISPAHelper(AddinISPAHelper.ServiceProviderType.Windows);
                 helper.StartSync(AddinISPAHelper.SyncRequestType.Outlook);
@@ -160,6 +159,7 @@ namespace ActOutlookAddIn
             catch (Exception ex)
             {
                 this._log.LogError(ex, "SynchronizeNow_Click");
+                this.SynchronizeNow.Enabled = true;
             }
         }
 
@@ -167,10 +167,9 @@ namespace ActOutlookAddIn
         {
             this._log.BeginMethod(this.TypeName, "CreateContact_Click");
 
-            // Outlook collections are 1-based, so Selection[1] is the first selected item.
-            // Indexing happens before the count check, so an empty selection throws here rather
-            // than returning quietly.
-            var mailItem = OutlookApplication.ExplorerWindows[0].Selection[1] as Outlook.MailItem;
+            // Outlook collections are 1-based, so Selection[1] is the first selected item; an
+            // empty selection returns quietly.
+            var mailItem = OutlookApplication.ExplorerWindows[0].Selection.Count == 0 ? null : OutlookApplication.ExplorerWindows[0].Selection[1] as Outlook.MailItem;
             if (mailItem == null)
             {
                 return;
@@ -198,7 +197,7 @@ namespace ActOutlookAddIn
 
                      // The task is not awaited, so the handler returns and logs its exit before
                      // the dialog closes. An exception inside the task is not caught by the
-                     // surrounding try block.
+                     // surrounding try block; the continuation logs it.
                      Task.Run(
                     async () =>
                         {
@@ -233,7 +232,7 @@ namespace ActOutlookAddIn
                                                 message);
                                         }));
                             }
-                        });
+                        }).ContinueWith(t => this._log.LogError(t.Exception, "CreateContact_Click"), TaskContinuationOptions.OnlyOnFaulted);
 
                 this._log.LogDebug("<<CreateContact_Click");
             }
@@ -430,10 +429,9 @@ namespace ActOutlookAddIn
                             {
                                 _log.LogDebug("QuickAttachToContacts_Click * No history created because Sender is excluded");
                                 ServiceContainer.Notifications.ShowNotification("Attach to Contact", Properties.Resources.ActRibbon_SenderExcluded);
-                                // This returns from the whole handler, not just from this message.
-                                // Actions already collected for earlier messages are dropped, and
-                                // no summary is shown.
-                                return;
+                                // Only this message is skipped; the others still get their
+                                // histories and the summary.
+                                continue;
                             }
 
                             mailContacts.Add(mailItemData.Originator);
@@ -466,9 +464,8 @@ namespace ActOutlookAddIn
                     // make sure there are at least 1
                     if (mailContacts.Count == 0)
                     {
-                        // An empty contact list also ends the whole handler. Later selected
-                        // messages are not processed and no notification appears.
-                        return;
+                        // A message with no contacts left is skipped, like an excluded sender.
+                        continue;
                     }
 
                     // attempt to find the contacts O => M   or   O => C

@@ -35,9 +35,8 @@ namespace ActOutlookAddIn
                     .Select(l =>
                     {
                         _logger.LogDebug($"LoadTestContacts (l = {l})");
-                        // RemoveEmptyEntries shifts columns when a field is blank, and a short row
-                        // throws IndexOutOfRange, which aborts the remaining rows.
-                        var values = l.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+                        // A short row throws IndexOutOfRange, which aborts the remaining rows.
+                        var values = l.Split(',');
                         return new Contact() { FirstName = values[0], LastName = values[1], EmailAddress = values[2] };
                     })
                     .Select(c =>
@@ -77,7 +76,7 @@ namespace ActOutlookAddIn
                     .Select(l =>
                     {
                         _logger.LogDebug($"LoadTestPreferences (l = {l})");
-                        var values = l.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+                        var values = l.Split(',');
                         return new Preference() { Name = values[0], Value = values[1] };
                     })
                     .Select(p =>
@@ -154,7 +153,7 @@ namespace ActOutlookAddIn
                     .Select(l =>
                     {
                         _logger.LogDebug($"EditTestContacts (l = {l})");
-                        var values = l.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+                        var values = l.Split(',');
                         return new Contact() { Id = values[0], FirstName = values[1], LastName = values[2], Company = values[3], EmailAddress = values[4] };
                     })
                 .Select(c =>

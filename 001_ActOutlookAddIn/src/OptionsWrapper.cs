@@ -9,10 +9,9 @@ namespace ActOutlookAddIn
     public class OptionsWrapper
     {
         /// <summary>
-        /// Static, so the first initial-setup date parsed is cached for every wrapper and every
-        /// user, for the life of the process.
+        /// The initial-setup date, parsed once for this wrapper's database and user.
         /// </summary>
-        private static DateTime _prefsInitialDate = DateTime.MaxValue;
+        private DateTime _prefsInitialDate = DateTime.MaxValue;
         /// <summary>
         /// Resolved once, when the type is first used; the logger must already be registered in the
         /// container by then.
@@ -251,7 +250,7 @@ namespace ActOutlookAddIn
             try
             {
                 // Parsed only while the cache still holds MaxValue. A failed TryParse writes
-                // MinValue, which is then cached and never retried.
+                // MinValue, which this wrapper then keeps.
                 if (_prefsInitialDate == DateTime.MaxValue && prefService.Preferences.ContainsKey(AAINITIALSETUPDATE))
                 {
                     DateTime.TryParse(prefService.Preferences[optionKey].Value.ToString(), out _prefsInitialDate);

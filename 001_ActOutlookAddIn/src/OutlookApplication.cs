@@ -78,13 +78,13 @@ namespace ActOutlookAddIn
             // against the existing cache.
             try
             {
-                await primaryService.RefreshServerCache();
+                await primaryService.RefreshServerCache().ConfigureAwait(false);
             }
             catch (Exception e)
             {
                 _log.LogError(e, nameof(EmailFields));
             }
-            var fields = await primaryService.Contacts.GetContactEmailFields(primaryService.CancellationToken);
+            var fields = await primaryService.Contacts.GetContactEmailFields(primaryService.CancellationToken).ConfigureAwait(false);
 			_fields = fields.Select(f => f.name).ToList();
 
 			_log.EndMethod(TypeName, nameof(EmailFields));
@@ -364,6 +364,7 @@ namespace ActOutlookAddIn
                 _log.LogDebug($"OutlookApplication_ItemSend: {mailData.SentOn} {mailData.Subject}, {mailData.Originator.EmailAddress}");
 
                 AddSentEmailToHistory(mailData);
+                ((IDisposable)mailData).Dispose();
 
                 _log.LogDebug($"<<OutlookApplication_ItemSend({m_Application.GetHashCode()}, {item.GetHashCode()}");
             }
@@ -398,9 +399,14 @@ namespace ActOutlookAddIn
 
                 var mailData = new MailItemData(newMailItem);
                 _log.LogDebug($"OutlookApplication_NewMailEx: {mailData.ReceivedTime} {mailData.Subject}, {mailData.Originator.EmailAddress}");
-                // History is written on a thread-pool task so the mail event returns at once.
-                // Exceptions from the task are not caught by this handler.
-                Task.Run(() => { AddReceivedEmailToHistory(mailData); });
+                // History is written on a thread-pool task so the mail event returns at once; its
+                // continuation disposes the mail data and logs a failure.
+                Task.Run(() => AddReceivedEmailToHistory(mailData)).ContinueWith(t =>
+                {
+                    ((IDisposable)mailData).Dispose();
+                    if (t.IsFaulted)
+                        _log.LogError(t.Exception, "OutlookApplication_NewMailEx");
+                });
 
                 _log.LogDebug($"<<OutlookApplication_NewMailEx({m_Application.GetHashCode()})");
             }
@@ -526,7 +532,7 @@ namespace ActOutlookAddIn
             // duplicate entries in unmatchedContacts.
             var emails = recips.Select(c => c.EmailAddress).ToList();
             // .Result blocks the calling thread until the field list and contact lookup finish;
-            // this method runs on the sent-items event thread.
+            // this method runs on the sent-items event thread, which EmailFields does not resume on.
             var fields = EmailFields().Result;
             var contacts = primaryContainer.Contacts.GetContactsFromEmail(emails, fields).Result;
             var unmatchedContacts = new List<Contact>();
@@ -827,23 +833,22 @@ namespace ActOutlookAddIn
 			public string DisplayName { get; set; }
 
 			/// <summary>
-			/// Equality compares only lowercased email addresses, while GetHashCode also includes
-			/// DisplayName.
+			/// Equality and GetHashCode use only the lowercased email address.
 			/// </summary>
 			public override bool Equals(object obj)
 			{
                 var rhs = obj as RecipientInfo;
-                return EmailAddress.ToLower() == rhs?.EmailAddress.ToLower();
+                return rhs != null && EmailAddress?.ToLower() == rhs.EmailAddress?.ToLower();
 			}
 
 			public bool Equals(RecipientInfo rhs)
 			{
-				return EmailAddress.ToLower() == rhs?.EmailAddress.ToLower();
+				return rhs != null && EmailAddress?.ToLower() == rhs.EmailAddress?.ToLower();
 			}
 
 			public override int GetHashCode()
 			{
-				return (DisplayName + EmailAddress).GetHashCode();
+				return (EmailAddress?.ToLower() ?? string.Empty).GetHashCode();
 			}
         }
 
@@ -1085,16 +1090,16 @@ namespace ActOutlookAddIn
                     foreach (var m in DeconstructAddressEntries(members))
                         yield return m;
                 }
-                else if (addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeUserAddressEntry ||
-                    addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeRemoteUserAddressEntry)
+                else if (addressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeUserAddressEntry ||
+                    addressEntryUserType == Outlook.OlAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                 {
                     var exchangeUser = addressEntry.GetExchangeUser();
                     // Addresses are lowercased by the RecipientInfo constructor.
                     yield return new RecipientInfo(exchangeUser.PrimarySmtpAddress, exchangeUser.Name);
                     exchangeUser = null;
                 }
-                else if (addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olOutlookContactAddressEntry ||
-                    addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olSmtpAddressEntry)
+                else if (addressEntryUserType == Outlook.OlAddressEntryUserType.olOutlookContactAddressEntry ||
+                    addressEntryUserType == Outlook.OlAddressEntryUserType.olSmtpAddressEntry)
                 {
                     yield return new RecipientInfo(addressEntry.Address, addressEntry.Name);
                 }

@@ -120,6 +120,11 @@ namespace ActTests
             Assert.Contains("contact Nina New <nina@new.example>", output);
             Assert.Contains("history \"Hello\" 2026-12-02 10:00 sent on Nina New", output);
 
+            // A message without contacts is skipped; the next one still gets its history and the summary.
+            output = Run(Preference(Me + "HISTORYATTACHCONTACTTYPE", "CC"), null, "select", "Hello,Price list", "press", "QuickAttachToContacts");
+            Assert.Contains("history \"Price list\" 2026-12-01 09:00 sent on Bob Stone\n", output.Replace("\r", ""));
+            Assert.Contains("message box: Attach to Contacts: History created for:", output);
+
             output = Run(Preference(Me + "HISTORYATTACHOPTION", "None"), null, "select", "Price list", "press", "QuickAttachToContacts");
             Assert.Contains("message box: Create History: No history is recorded", output);
         }

@@ -83,13 +83,13 @@ namespace ActOutlookAddIn.Dialogs
                         // Adjust startDate and startTime
                     if (endIndex != -1)
                     {
-                        // An end time in the first slot moves the start to the previous day, in
-                        // the second-to-last slot.
-                        if (endIndex == 0)
+                        // An end time in the first two slots, not after a start on the same day,
+                        // moves the start to the previous day, two slots before the end.
+                        if (endIndex < 2 && StartDate == EndDate && startIndex >= endIndex)
                         {
                                 // Change startDate to previous day
                             StartDate = EndDate.GetValueOrDefault().AddDays(-1);
-                            StartTime = StartTimes[StartTimes.Count - 2];
+                            StartTime = StartTimes[StartTimes.Count - 2 + endIndex];
                         }
                         else if (StartDate == EndDate && startIndex >= endIndex)
                         {
@@ -111,7 +111,7 @@ namespace ActOutlookAddIn.Dialogs
                         else
                         {
                                 // Change the endDate to next day
-                            EndDate = EndDate.GetValueOrDefault().AddDays(1);
+                            EndDate = StartDate.GetValueOrDefault().AddDays(1);
                             // When the start is in one of the last two slots, the end rolls over
                             // to slot 1 of the next day.
                             EndTime = EndTimes[1];
@@ -280,7 +280,7 @@ namespace ActOutlookAddIn.Dialogs
                 if (types.Count > 0)
                 {
                     ActivityTypes.AddRange(types);
-                    SelectedType = types[1];
+                    SelectedType = types[types.Count > 1 ? 1 : 0];
                 }
             }
 
@@ -293,9 +293,11 @@ namespace ActOutlookAddIn.Dialogs
             EndTimes = TimeItem.GetTimes();
             // Setting StartTime first moves the end two slots ahead; the next line then puts the
             // end one slot after the start. At 14:10, for example, start is index 28 and end is
-            // index 29.
+            // index 29. After 23:00 the start rolls the end over to tomorrow, so the end date is
+            // set back to the start's.
             StartTime = StartTimes[hourIndex];
             EndTime = EndTimes[hourIndex + 1];
+            EndDate = StartDate;
             
             Invitees = new BindingList<Contact>();
 
