@@ -134,6 +134,7 @@ namespace Act.Synchronization.Service.Common
 					if (Exit != null)
 						Exit();
 				}
+				ud.Dispose();
 			}
 			catch (Exception exc)
 			{

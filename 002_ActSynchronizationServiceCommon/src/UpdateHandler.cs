@@ -73,10 +73,11 @@ namespace Act.Synchronization.Service.Common
 		#region Check For Update
 		public void CheckForUpdate()
 		{
-			// A failed check returns false, so it is reported as the latest version.
+			// A failed check returns false, so it is reported as the latest version. A hotfix
+			// shows the server's message, as on detection.
 			if (PerformCheckForUpdate())
 			{
-				popupBalloon.Display(Resources.UpdateAvailable, marketingUrl, 10);
+				popupBalloon.Display(bHotfixMessage ? serverBalloonMessage : Resources.UpdateAvailable, marketingUrl, 10);
 			}
 			else
 				popupBalloon.Display(Resources.HasLatestVersion, marketingUrl, 10);
@@ -153,11 +154,13 @@ namespace Act.Synchronization.Service.Common
 				{
 					try
 					{
-						returnValue = Registry.LocalMachine.OpenSubKey(registryKey, true).GetValue("LastAppliedUpdateVersion").ToString();
+						using (RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey, true))
+							returnValue = key.GetValue("LastAppliedUpdateVersion").ToString();
 					}
 					catch (Exception)
 					{
-						Registry.LocalMachine.CreateSubKey(registryKey).SetValue("LastAppliedUpdateVersion", "1.0.0.0");
+						using (RegistryKey key = Registry.LocalMachine.CreateSubKey(registryKey))
+							key.SetValue("LastAppliedUpdateVersion", "1.0.0.0");
 						returnValue = "1.0.0.0";
 					}
 				}
@@ -165,7 +168,8 @@ namespace Act.Synchronization.Service.Common
 				{
 					try
 					{
-						returnValue = Registry.LocalMachine.OpenSubKey(registryKey).GetValue("LastAppliedUpdateVersion").ToString();
+						using (RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey))
+							returnValue = key.GetValue("LastAppliedUpdateVersion").ToString();
 					}
 					catch
 					{
@@ -186,10 +190,11 @@ namespace Act.Synchronization.Service.Common
 				{
 					// A missing key throws inside the try and a missing value is skipped; both
 					// yield an empty string.
-					RegistryKey rk = Registry.LocalMachine.OpenSubKey(registryKey);
-
-					if (rk.GetValue("ProductId") != null)
-						return rk.GetValue("ProductId").ToString();
+					using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(registryKey))
+					{
+						if (rk.GetValue("ProductId") != null)
+							return rk.GetValue("ProductId").ToString();
+					}
 				}
 				catch (Exception)
 				{

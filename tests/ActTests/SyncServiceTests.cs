@@ -129,10 +129,10 @@ namespace ActTests
             Assert.Equal("An Update is available!", ToastText);
             Assert.False(Toast.ContentClickable);
 
-            // A hotfix message counts as an update too (here from the tray menu).
+            // A hotfix message counts as an update too, shown as the server words it (here from the tray menu).
             Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ProductId", "INTSYNC-HOTFIX");
             TrayMenu("Check for Update").PerformClick();
-            Assert.Equal("An Update is available!", ToastText);
+            Assert.Equal("A hotfix is available for your version.", ToastText);
         }
 
         [Fact]
@@ -177,8 +177,15 @@ namespace ActTests
             }, () => TrayMenu("About").PerformClick());
             Assert.Equal("About " + typeof(TrayIcon).Assembly.GetName().Version, about);
 
+            new OwnTrayIcon(dialog); // a subclass in another assembly gets the same icon
+
             TrayMenu("Exit").PerformClick();
             Assert.True(dialog.IsDisposed);
+        }
+
+        private class OwnTrayIcon : TrayIcon
+        {
+            public OwnTrayIcon(ServiceDialog dialog) : base(dialog, "{0}") { }
         }
     }
 }
