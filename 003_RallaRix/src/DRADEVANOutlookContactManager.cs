@@ -69,6 +69,7 @@ namespace RallaRix
                 list = outlookHelper.GetAddressBookContacts(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName));
 
                 index = 0;
+                currentObject = null;
                 if (list.Length.Equals(0))
                     return;
 

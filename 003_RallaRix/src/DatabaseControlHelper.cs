@@ -59,8 +59,8 @@ namespace RallaRix
                     string virtualName = (string)subKey.GetValue("virtualName");
                     subKey.Close();
 
-                    // Entries with an empty pad file or user name are skipped before validation.
-                    if (padfile.Length == 0 || user.Length == 0) continue;
+                    // Entries with a missing or empty pad file or user name are skipped before validation.
+                    if (string.IsNullOrEmpty(padfile) || string.IsNullOrEmpty(user)) continue;
                     // Only entries passing IsValid reach the control, and an entry is marked
                     // selected only when its number equals the default value.
                     if (new WebABDatabaseItem(padfile, user, password, i == selectedAddressBook, i, host,
@@ -116,6 +116,7 @@ namespace RallaRix
                 bool isSelected = false;
                 using (RegistryKey parentKey = key.OpenSubKey(@"Software\Act\DRADEVANOutlookAddressBooks"))
                 {
+                    if (parentKey == null) throw new ConfigurationServiceNoAddressBooksException();
                     object selectedAddressBook = parentKey.GetValue(string.Empty, 0);
                     // A default value of 0 means no entry is chosen, so the fallback scan below
                     // runs.

@@ -189,7 +189,8 @@ namespace RallaRix
         /// </summary>
         private void TryToCloseWindow()
         {
-            if (this.WebBrowser.Document.Body.OuterHtml.IndexOf("Close This Window") >= 0)
+            if (this.WebBrowser.Document != null && this.WebBrowser.Document.Body != null &&
+                this.WebBrowser.Document.Body.OuterHtml.IndexOf("Close This Window") >= 0)
             {
                 this.WebBrowser.Stop();
                 this.Close();

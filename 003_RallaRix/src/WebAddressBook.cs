@@ -48,15 +48,16 @@ namespace RallaRix
                 {
                     WebServiceHelper.LogException(ex00);
                 }
-                ABConfigWeb formABConfigWeb = new ABConfigWeb(ref databasePaths, ref usernames, ref passwords);
                 // Modal and blocking until closed. The form receives the arrays by ref.
-                formABConfigWeb.ShowDialog();
+                using (ABConfigWeb formABConfigWeb = new ABConfigWeb(ref databasePaths, ref usernames, ref passwords))
+                    formABConfigWeb.ShowDialog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WebServiceHelper.LogException(ex);
+                return false;
             }
-            // Returns true on every path, including when the culture lookup or the dialog throws,
-            // so the caller cannot use the result to tell whether the dialog was shown.
+            // Returns true once the dialog was shown, even when the culture lookup failed.
             return true;
         }
 

@@ -71,6 +71,7 @@ namespace RallaRix
             // them even when the lookup fails.
             username = userName;
             this.password = password;
+            contactManager = null;
             try
             {
                 List<IDatabaseInfo> addressbooks = (Services.GetServiceProvider().GetService(typeof(IOutlookAddressBookService)) as IOutlookAddressBookService).AddressBooks;
@@ -244,7 +245,7 @@ namespace RallaRix
             get
             {
                 // The contact manager is created only after a successful logon, and it is null
-                // otherwise. Once created, it is reused until LogOff clears it.
+                // otherwise. Once created, it is reused until LogOn or LogOff clears it.
                 if (loggedOn && contactManager == null)
                 {
                     contactManager = new DRADEVANOutlookContactManager(this.url, this.database, this.host, this.username, this.password, this.defaultDatabase, this.virtualName);

@@ -161,6 +161,7 @@ namespace ActTests
             Assert.Equal("Support", DatabaseControlHelper.ConfiguredDatabase.Database);
             Assert.StartsWith("kim:", DatabaseControlHelper.ConfiguredUserCredentials);
 
+            Registry.CurrentUser.CreateSubKey(BooksKey + @"\3").Close(); // an entry without a pad file or user
             SelectActDatabaseControl control = new SelectActDatabaseControl();
             DatabaseControlHelper.LoadControl(control);
             Assert.Equal(new[] { "Sales", "Support" }, control.Items.Select(i => i.Database));
@@ -171,6 +172,8 @@ namespace ActTests
             Assert.Equal("Sales", DatabaseControlHelper.ConfiguredDatabase.Database);
             Registry.CurrentUser.DeleteSubKeyTree(BooksKey);
             Registry.CurrentUser.CreateSubKey(BooksKey).Close();
+            Assert.Throws<ConfigurationServiceNoAddressBooksException>(() => DatabaseControlHelper.ConfiguredDatabase);
+            Registry.CurrentUser.DeleteSubKeyTree(BooksKey); // never created for this user
             Assert.Throws<ConfigurationServiceNoAddressBooksException>(() => DatabaseControlHelper.ConfiguredDatabase);
         }
 
