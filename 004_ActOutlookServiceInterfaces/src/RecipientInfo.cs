@@ -42,5 +42,10 @@ namespace Act.Outlook.Service.Interfaces
 			}
 			return false;
 		}
+
+		public override int GetHashCode()
+		{
+			return (email == null ? 0 : email.GetHashCode()) ^ (name == null ? 0 : name.GetHashCode());
+		}
 	}
 }
