@@ -837,8 +837,7 @@ namespace ActOutlookAddIn
 			/// </summary>
 			public override bool Equals(object obj)
 			{
-                var rhs = obj as RecipientInfo;
-                return rhs != null && EmailAddress?.ToLower() == rhs.EmailAddress?.ToLower();
+                return Equals(obj as RecipientInfo);
 			}
 
 			public bool Equals(RecipientInfo rhs)
