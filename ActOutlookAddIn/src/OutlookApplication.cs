@@ -71,8 +71,7 @@ namespace ActOutlookAddIn
                 return _fields;
             }
 
-            var DB = ServiceContainer.Current.Get<IActDatabaseService>();
-            var primaryService = DB.PrimaryDatabase;
+            var primaryService = ServiceContainer.Current.Get<IActDatabaseService>().PrimaryDatabase;
 
             // A failed cache refresh is logged and not rethrown, so the field lookup still runs
             // against the existing cache.
@@ -96,9 +95,9 @@ namespace ActOutlookAddIn
 			try
 			{
 				_log.LogDebug(">>OutlookApplication_Quit");
-				var appt_Watcher = ServiceContainer.Current.Get<IAppointmentWatcher>();
+				var appointmentWatcher = ServiceContainer.Current.Get<IAppointmentWatcher>();
 				// We need to scan for deletes on quit.
-				appt_Watcher?.ScanForDeletes(Application);
+				appointmentWatcher?.ScanForDeletes(Application);
 				m_InspectorWindows.Clear();
 				m_ExplorerWindows.Clear();
 				_log.LogDebug("<<OutlookApplication_Quit");
@@ -502,7 +501,7 @@ namespace ActOutlookAddIn
             _log.LogDebug($">>AddSentEmailToHistory");
 
             var preferenceService = primaryContainer.Preferences;
-            var option = (HistoryEmailRecordingOption)Enum.ToObject(typeof(HistoryEmailRecordingOption), preferenceService.HistoryRecordOption);
+            var option = (HistoryEmailRecordingOption)preferenceService.HistoryRecordOption;
             if (option == HistoryEmailRecordingOption.None)
             {
                 return true;
@@ -514,9 +513,9 @@ namespace ActOutlookAddIn
             {
                 currentUser = GetCurrentOutlookUserEmail();
             }
-            catch(Exception d)
+            catch(Exception ex)
             {
-                _log.LogDebug("Error GetCurrentOutlookUserEmail(): " + d.Message.ToString() + d.StackTrace);
+                _log.LogDebug("Error GetCurrentOutlookUserEmail(): " + ex.Message + ex.StackTrace);
             }
             //Don/t create sent history record if only recipient is the sender (current user)
             bool aaSentExcludeMyRecord = prefs.AASentExcludeMyRecord;
@@ -541,7 +540,7 @@ namespace ActOutlookAddIn
                 // A contact matches when its primary EmailAddress equals the address, ignoring
                 // case. Contacts found through another email field but with a different primary
                 // address still count as unmatched here.
-                var contact = contacts.FirstOrDefault(c => string.Compare(c.EmailAddress, email, global::System.StringComparison.InvariantCultureIgnoreCase) == 0);
+                var contact = contacts.FirstOrDefault(c => string.Compare(c.EmailAddress, email, StringComparison.InvariantCultureIgnoreCase) == 0);
                 if (contact == null)
                 {
                     unmatchedContacts.Add(new Contact(){EmailAddress = email});
@@ -549,7 +548,7 @@ namespace ActOutlookAddIn
             }
             if (contacts.Count > 0)
             {
-                _log.LogDebug($"AddSentEmailToHistory * contacts {emails.Count()}");
+                _log.LogDebug($"AddSentEmailToHistory * contacts {emails.Count}");
                 var isPrivate = preferenceService.IsHistoryPrivate;
                 // isPrivate is read before SetRecordingOptions runs, so the history uses the
                 // privacy value in effect beforehand.
@@ -587,8 +586,7 @@ namespace ActOutlookAddIn
 
         private void ProcessUnmatched(List<Contact> contacts, List<Contact> unmatchedContacts, MailItemData mailItemData, List<CreateAction> mailActions)
         {
-            var d = ServiceContainer.Current.Get<IActDatabaseService>();
-            var primaryDb = d.PrimaryDatabase;
+            var primaryDb = ServiceContainer.Current.Get<IActDatabaseService>().PrimaryDatabase;
             var prefs = new OptionsWrapper(primaryDb);
 
             _log.LogDebug($"QuickAttachToContacts_Click * Process Unmatched");
@@ -688,15 +686,15 @@ namespace ActOutlookAddIn
 
         private List<string> GetEntryIdsForFolderTree(Outlook.Folder folder, Outlook.OlItemType olItemType)
         {
-            var l = new List<string>();
+            var folderIds = new List<string>();
             // Only a root whose default item type matches is collected; otherwise the list is
             // empty.
             if (folder.DefaultItemType == olItemType)
             {
-                l.Add(folder.EntryID);
-                EnumerateFolders(folder.Folders, l);
+                folderIds.Add(folder.EntryID);
+                EnumerateFolders(folder.Folders, folderIds);
             }
-            return l;
+            return folderIds;
         }
 
         private void EnumerateFolders(Outlook.Folders folders, List<string> folderIds)
@@ -747,7 +745,7 @@ namespace ActOutlookAddIn
 
         public static void _ReleaseComObject(Object o)
         {
-            // The mail client's stand-in hands out plain objects, which ReleaseComObject refuses.
+            // Plain objects that are not COM objects are skipped; ReleaseComObject refuses them.
             if (o != null && Marshal.IsComObject(o))
             {
                 // Only the runtime wrapper's reference count is decreased; setting the parameter
@@ -812,7 +810,7 @@ namespace ActOutlookAddIn
             }
             catch (System.Exception ex)
             {
-                _log.LogDebug("GetSenderEmail Fail:" + ex.Message.ToString() + ex.StackTrace ); 
+                _log.LogDebug("GetSenderEmail Fail:" + ex.Message + ex.StackTrace ); 
                 // On any failure the sender is an empty RecipientInfo with a null address, never
                 // null itself.
                 r = new RecipientInfo();
@@ -866,9 +864,7 @@ namespace ActOutlookAddIn
             public MailItemData(Outlook.MailItem m)
             {
                 All = new List<RecipientInfo>();
-                var p = Path.GetTempPath();
-                var g = Guid.NewGuid();
-                MSGFileName = Path.ChangeExtension(Path.Combine(p, g.ToString()), "msg");
+                MSGFileName = Path.ChangeExtension(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), "msg");
                 // The .msg copy goes to a file named by a new GUID in the temp folder. Dispose
                 // deletes it, and the finalizer deletes it if Dispose is never called.
                 if (m.Sent)
@@ -889,7 +885,7 @@ namespace ActOutlookAddIn
                         _log.LogDebug($"MailItemData flags = {flags}");
                         // The original value is kept in flags, so the property can be restored
                         // after the save.
-                        accessor.SetProperty(PR_MESSAGE_FLAGS, (int)flags - 8);
+                        accessor.SetProperty(PR_MESSAGE_FLAGS, flags - 8);
                         var after = (int)accessor.GetProperty(PR_MESSAGE_FLAGS);
                         _log.LogDebug($"MailItemData flags after = {after}");
                         m.SaveAs(MSGFileName);
@@ -905,13 +901,13 @@ namespace ActOutlookAddIn
                     }
                 }
                 EntryID = m.EntryID;
-                var _parentEntryID =((Outlook.Folder)m.Parent).EntryID; 
-                _log.LogDebug("_parentEntryID ID"+_parentEntryID); 
+                var parentEntryId =((Outlook.Folder)m.Parent).EntryID; 
+                _log.LogDebug("_parentEntryID ID"+parentEntryId); 
                 _log.LogDebug("m.parent Name"+((Outlook.Folder)m.Parent).Name); 
                 MailItemRootFolder = MailItemRootFolder.Unknown;
                 _log.LogDebug("m.senton"+m.SentOn.ToShortTimeString()); 
                 //We will alway save/send with timestamp the Local time zone value. We only want to handle data from a year of which we will notice! So 4501 compare used.
-                if (m_InboxFolderTreeIds.Contains(_parentEntryID))
+                if (m_InboxFolderTreeIds.Contains(parentEntryId))
                 {
                     MailItemRootFolder = MailItemRootFolder.Inbox;
                     // DateTime.MinValue or the year checked here means no usable sent time, so the
@@ -959,7 +955,7 @@ namespace ActOutlookAddIn
                 All.AddRange(To);
                 All.AddRange(CC);
                 All.AddRange(BCC);
-                manualAttach = false;
+                ManualAttach = false;
                 _log.LogDebug("<<MailItemData");
             }
 
@@ -977,7 +973,7 @@ namespace ActOutlookAddIn
             public List<RecipientInfo> All { get; }
             public string MSGFileName { get; }
 
-            public bool manualAttach { get; set; }
+            public bool ManualAttach { get; set; }
 
             public static string RemoveAllImageNodes(string html)
             {
@@ -989,7 +985,7 @@ namespace ActOutlookAddIn
                }
                 catch (System.Exception e)
                 {
-                    _log.LogDebug("MailItemData.RemoveAllImageNotes error: " + e.Message.ToString());
+                    _log.LogDebug("MailItemData.RemoveAllImageNotes error: " + e.Message);
                 }
                 return html;
             }
@@ -1067,7 +1063,7 @@ namespace ActOutlookAddIn
                 }
                 catch (System.Exception e)
                 {
-                    _log.LogDebug("DeconstructAddressEntry: error" + e.Message.ToString() + e.StackTrace);
+                    _log.LogDebug("DeconstructAddressEntry: error" + e.Message + e.StackTrace);
                 }
                 // Distribution lists are expanded recursively into their members, so one list
                 // entry can yield many recipients, and nested lists are flattened.

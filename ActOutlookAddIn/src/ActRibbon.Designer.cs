@@ -21,7 +21,7 @@ namespace ActOutlookAddIn
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup Preferences;
         internal Microsoft.Office.Tools.Ribbon.RibbonButton ChangePreferences;
         internal Microsoft.Office.Tools.Ribbon.RibbonButton SynchronizeNow;
-        internal Microsoft.Office.Tools.Ribbon.RibbonGroup group2;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpDatabaseSettings;
         internal Microsoft.Office.Tools.Ribbon.RibbonLabel lblSelectDatabase;
         internal Microsoft.Office.Tools.Ribbon.RibbonDropDown cboDatabases;
         internal Microsoft.Office.Tools.Ribbon.RibbonButton btnInformation;
@@ -42,7 +42,7 @@ namespace ActOutlookAddIn
             this.Preferences = this.Factory.CreateRibbonGroup();
             this.ChangePreferences = this.Factory.CreateRibbonButton();
             this.SynchronizeNow = this.Factory.CreateRibbonButton();
-            this.group2 = this.Factory.CreateRibbonGroup();
+            this.grpDatabaseSettings = this.Factory.CreateRibbonGroup();
             this.lblSelectDatabase = this.Factory.CreateRibbonLabel();
             this.cboDatabases = this.Factory.CreateRibbonDropDown();
             this.btnInformation = this.Factory.CreateRibbonButton();
@@ -55,7 +55,7 @@ namespace ActOutlookAddIn
             this.ActTab.Groups.Add(this.Contacts);
             this.ActTab.Groups.Add(this.Activities);
             this.ActTab.Groups.Add(this.Preferences);
-            this.ActTab.Groups.Add(this.group2);
+            this.ActTab.Groups.Add(this.grpDatabaseSettings);
             this.ActTab.Groups.Add(this.grpInfo);
             // 
             // Contacts
@@ -72,7 +72,7 @@ namespace ActOutlookAddIn
             this.QuickAttachToContacts.Name = "QuickAttachToContacts";
             this.QuickAttachToContacts.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.QuickAttachToContacts_Click);
             this.btnAddressBook.Name = "btnAddressBook";
-            this.btnAddressBook.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.button1_Click);
+            this.btnAddressBook.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.btnAddressBook_Click);
             // 
             // Activities
             // 
@@ -95,12 +95,12 @@ namespace ActOutlookAddIn
             this.SynchronizeNow.Name = "SynchronizeNow";
             this.SynchronizeNow.Click += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.SynchronizeNow_Click);
             // 
-            // group2
+            // grpDatabaseSettings
             // 
-            this.group2.Name = "group2";
-            this.group2.Items.Add(this.lblSelectDatabase);
-            this.group2.Items.Add(this.cboDatabases);
-            this.group2.Items.Add(this.btnInformation);
+            this.grpDatabaseSettings.Name = "grpDatabaseSettings";
+            this.grpDatabaseSettings.Items.Add(this.lblSelectDatabase);
+            this.grpDatabaseSettings.Items.Add(this.cboDatabases);
+            this.grpDatabaseSettings.Items.Add(this.btnInformation);
             this.lblSelectDatabase.Name = "lblSelectDatabase";
             this.cboDatabases.Name = "cboDatabases";
             this.cboDatabases.SelectionChanged += new Microsoft.Office.Tools.Ribbon.RibbonControlEventHandler(this.cboDatabases_SelectionChanged);

@@ -10,7 +10,6 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace ActOutlookAddIn
 {
-    using System;
     using System.Diagnostics;
     using System.Windows;
     using System.Windows.Forms;
@@ -62,15 +61,15 @@ namespace ActOutlookAddIn
             this.btnAddressBook.Label = Properties.Resources.ActAddressBook_Title;
             this.cboDatabases.SuperTip = Properties.Resources.Ribbon_SelectDatabase_Tooltip;
             this.lblSelectDatabase.Label = Properties.Resources.Ribbon_SelectDatabase_Caption;
-            this.group2.Label = Properties.Resources.Ribbon_ActiveDatabaseSettings_Caption;
+            this.grpDatabaseSettings.Label = Properties.Resources.Ribbon_ActiveDatabaseSettings_Caption;
             this.btnInformation.Label = Properties.Resources.Ribbon_Information_Caption;
 
-            this.IntializeDatabaseCombo();
+            this.InitializeDatabaseCombo();
 
             _log.EndMethod(this.TypeName, "ActRibbon_Load");
         }
 
-        private void IntializeDatabaseCombo()
+        private void InitializeDatabaseCombo()
         {
             var svc = ServiceContainer.Current.Get<IActDatabaseService>();
             // The handler is attached before the items are added, so choosing the primary item
@@ -285,9 +284,9 @@ namespace ActOutlookAddIn
                     return;
                 }
 
-                List<string> MailItemSingleContactEmail_ = new List<string>();
+                List<string> contactEmails = new List<string>();
                 var email = mailItem.Sender.Address;
-                MailItemSingleContactEmail_.Add(email);
+                contactEmails.Add(email);
 
                 if (mailItem.Recipients.Count > 0) 
                 {
@@ -296,7 +295,7 @@ namespace ActOutlookAddIn
                     for (int i = 1; i < mailItem.Recipients.Count + 1; i++)
                     {
                         Outlook.Recipient recip = mailItem.Recipients[i];
-                        MailItemSingleContactEmail_.Add(recip.Address);
+                        contactEmails.Add(recip.Address);
                     }
                 }
 
@@ -306,22 +305,22 @@ namespace ActOutlookAddIn
 
                 // The sender and all recipient addresses are offered to the picker as starting
                 // candidates. Duplicates are passed through unchanged.
-                contactPickerViewModel.AddExistingContacts(MailItemSingleContactEmail_.ToArray());
+                contactPickerViewModel.AddExistingContacts(contactEmails.ToArray());
 
                 actAddressBook.ShowDialog();    
                 // Any of these three conditions counts as a cancel: a null selection, an empty
                 // selection, or the dialog's cancel flag.
                 if (                    contactPickerViewModel.Selected == null 
                                         || contactPickerViewModel.Selected.Count == 0
-                                        || actAddressBook._Cancelled)
+                                        || actAddressBook.Cancelled)
                 {
                     return;
                 }
 
                 var searchResults = contactPickerViewModel.Selected.Select(cho => new EmbeddedContact { DisplayName = cho.FullName, Id = cho.Id }).ToList();
-                // manualAttach marks this history as coming from the picker rather than from quick
+                // ManualAttach marks this history as coming from the picker rather than from quick
                 // attach.
-                var itemData = new OutlookApplication.MailItemData(mailItem) { manualAttach = true };
+                var itemData = new OutlookApplication.MailItemData(mailItem) { ManualAttach = true };
                 var response = ServiceContainer.Current.Get<IActDatabaseService>().ActiveDatabase.Activities.AddContactHistory(
                     searchResults,
                     itemData,
@@ -337,7 +336,7 @@ namespace ActOutlookAddIn
                     // The count is fixed at 1 because this path always handles exactly one
                     // message.
                     var label = "1 " + Properties.Resources.ActRibbon_HistoryCreated;
-                    ServiceContainer.Notifications.ShowNotification(Properties.Resources.CreateHistory, label.ToString());
+                    ServiceContainer.Notifications.ShowNotification(Properties.Resources.CreateHistory, label);
                 } 
             }
             catch (Exception ex)
@@ -355,9 +354,8 @@ namespace ActOutlookAddIn
                 return s;
             }
 
-            // TrimEnd with an empty array removes trailing whitespace, so the ellipsis does not
-            // follow a space.
-            return string.Format("{0}...", s.Substring(0, 15).TrimEnd(Array.Empty<char>()));
+            // Trailing whitespace is trimmed, so the ellipsis does not follow a space.
+            return string.Format("{0}...", s.Substring(0, 15).TrimEnd());
         }
 
         private List<string> TruncateList(List<string> l)
@@ -628,23 +626,23 @@ namespace ActOutlookAddIn
                 }
             }
 
-            var createItemsNotCreated = allActions.Where(a => a.Status == CreateStatus.NotCreated).ToList();
-            if (createItemsNotCreated.Count > 0)
+            var notCreatedItems = allActions.Where(a => a.Status == CreateStatus.NotCreated).ToList();
+            if (notCreatedItems.Count > 0)
             {
-                this._log.LogDebug(string.Format("No History Created : {0} ", string.Join(Environment.NewLine, createItemsNotCreated.Select(c => c.SubjectLine).ToList())));
+                this._log.LogDebug(string.Format("No History Created : {0} ", string.Join(Environment.NewLine, notCreatedItems.Select(c => c.SubjectLine).ToList())));
                 sb.AppendLine(Properties.Resources.ActRibbon_NoHistoryShort + Environment.NewLine);
-                foreach (var c in createItemsNotCreated)
+                foreach (var c in notCreatedItems)
                 {
                     sb.AppendLine("\t" + c.SubjectLine);
                 }
             }
 
-            var cNotMatchedItems = allActions.Where(a => a.Status == CreateStatus.NoMatches).ToList();
-            if (cNotMatchedItems.Count > 0)
+            var notMatchedItems = allActions.Where(a => a.Status == CreateStatus.NoMatches).ToList();
+            if (notMatchedItems.Count > 0)
             {
-                this._log.LogDebug(string.Format("No Matches: {0} ", string.Join(Environment.NewLine, cNotMatchedItems.Select(c => c.SubjectLine).ToList())));
+                this._log.LogDebug(string.Format("No Matches: {0} ", string.Join(Environment.NewLine, notMatchedItems.Select(c => c.SubjectLine).ToList())));
                 sb.AppendLine(Properties.Resources.ActRibbon_NoContactsMatched + Environment.NewLine);
-                foreach (var c in cNotMatchedItems)
+                foreach (var c in notMatchedItems)
                 {
                     sb.AppendLine("\t" + c.SubjectLine);
                 }
@@ -945,23 +943,22 @@ namespace ActOutlookAddIn
             Process.Start(Properties.Resources.ActRibbon_LearnMoreURL);
         }
 
-        private void button1_Click(object sender, RibbonControlEventArgs e)
+        private void btnAddressBook_Click(object sender, RibbonControlEventArgs e)
         {
             // obtain current inline mailitem
             var inlineMailItem = OutlookApplication.ActiveExplorer.ActiveInlineResponse as Outlook.MailItem;
-            ServiceContainer.Current.Get<ILogSupport>();
 
             // create viewmodel
-            var avm = new ActAddressBookViewModel(inlineMailItem);
+            var viewModel = new ActAddressBookViewModel(inlineMailItem);
 
             // hide the selectors when there is no inline MailItem
             if (inlineMailItem == null)
             {
-                avm.HideSelectors();
+                viewModel.HideSelectors();
             }
 
 
-            var address = new ActAddressBook(avm);
+            var address = new ActAddressBook(viewModel);
             address.ShowDialog();
         }
 

@@ -71,7 +71,7 @@ namespace ActOutlookAddIn.Dialogs
         private readonly ListBox _selected = new ListBox { Height = 100, DisplayMemberPath = "FullName" };
         private bool _singleSelect;
 
-        public bool _Cancelled = true;
+        public bool Cancelled = true;
 
         public ActAddressBook(ActAddressBookViewModel viewModel)
         {
@@ -97,7 +97,7 @@ namespace ActOutlookAddIn.Dialogs
             Panel.Children.Add(_selected);
             AddButtons(() =>
             {
-                _Cancelled = false;
+                Cancelled = false;
                 if (_viewModel.IsEmailCompose && _viewModel.SelectorsVisible) _viewModel.AddSelectedToMail();
                 return true;
             });
