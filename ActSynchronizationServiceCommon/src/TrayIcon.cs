@@ -66,7 +66,7 @@ namespace Act.Synchronization.Service.Common
 			this.notifyIcon.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.notifyIcon_MouseDoubleClick);
 			// The name must match the embedded resource's manifest name, or building the icon
 			// fails.
-			this.notifyIcon.Icon = new System.Drawing.Icon(typeof(TrayIcon).Module.Assembly.GetManifestResourceStream("Act.Synchronization.Service.Common.Running.ico"));
+			this.notifyIcon.Icon = new System.Drawing.Icon(typeof(TrayIcon).Assembly.GetManifestResourceStream("Act.Synchronization.Service.Common.Running.ico"));
 			// The icon leaves the tray with the dialog, however the dialog closes.
 			this.serviceDialog.Closed += new System.EventHandler(this.serviceDialog_Closed);
 

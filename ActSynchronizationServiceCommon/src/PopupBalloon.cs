@@ -61,7 +61,7 @@ namespace Act.Synchronization.Service.Common
 			}
 
 			// The timings passed here are fixed, so the timeOut argument has no effect on them.
-			PopupToast.Show(System.Windows.Forms.Application.ProductName, msgStr, urlStr, int.Parse("500"), int.Parse("3000"), int.Parse("500"), "", "");
+			PopupToast.Show(System.Windows.Forms.Application.ProductName, msgStr, urlStr, 500, 3000, 500, "", "");
 		}
 
 		protected PopupToastNotifier PopupToast
@@ -118,13 +118,13 @@ namespace Act.Synchronization.Service.Common
 					return;
 				}
 
-				UpdateDetails ud = new UpdateDetails(UpdateMessage, UpdateDialogText);
-				ud.ShowDialog();
-				if (ud.DialogResult == System.Windows.Forms.DialogResult.Cancel)
+				UpdateDetails updateDetails = new UpdateDetails(UpdateMessage, UpdateDialogText);
+				updateDetails.ShowDialog();
+				if (updateDetails.DialogResult == System.Windows.Forms.DialogResult.Cancel)
 				{
-					ud.Close();
+					updateDetails.Close();
 				}
-				else if (ud.DialogResult == System.Windows.Forms.DialogResult.OK)
+				else if (updateDetails.DialogResult == System.Windows.Forms.DialogResult.OK)
 				{
 					// The service is stopped before the download. Exit runs only if DownloadUpdate
 					// returns without throwing. Exceptions are only traced.
@@ -134,7 +134,7 @@ namespace Act.Synchronization.Service.Common
 					if (Exit != null)
 						Exit();
 				}
-				ud.Dispose();
+				updateDetails.Dispose();
 			}
 			catch (Exception exc)
 			{

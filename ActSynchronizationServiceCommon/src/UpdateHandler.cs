@@ -87,7 +87,7 @@ namespace Act.Synchronization.Service.Common
 		{
 			bool hasUpdate = false;
 
-			Act.Synchronization.Service.Common.ActUpdateHost.UpdateService service = new Act.Synchronization.Service.Common.ActUpdateHost.UpdateService();
+			ActUpdateHost.UpdateService service = new ActUpdateHost.UpdateService();
 			service.Url = ActUpdater.GetUpdateUrl().ToString();
 
 			try
@@ -103,7 +103,7 @@ namespace Act.Synchronization.Service.Common
 
 				bool bRedirect = true;
 
-				hasUpdate = service.CheckForNewUpdate(productID, LastAppliedUpdateVersion, Act.Shared.Utilities.AysncThreadCultureInfo.ThreadUICultureInfo.ToString(), bRedirect, out updateUrl,  
+				hasUpdate = service.CheckForNewUpdate(productID, LastAppliedUpdateVersion, AysncThreadCultureInfo.ThreadUICultureInfo.ToString(), bRedirect, out updateUrl,  
 					out updateMessage, out updateVersion, out marketingUrl, 
 					out throttled, out bHotfixMessage, out serverBalloonMessage);
 
