@@ -10,18 +10,18 @@ using System.Windows.Forms;
 
 namespace RallaRix
 {
-    public class ProgressControl : Act.Outlook.Service.Interfaces.IBackgroundTask
+    public class ProgressControl : IBackgroundTask
     {
         #region EMBEDDED CLASSES
         #endregion
         #region INSTANCE VARIABLES
-        Act.Outlook.Service.Interfaces.IDatabaseInfo dbInfo;
-        List<Act.Outlook.Service.Interfaces.RecipientInfo> m_AddressRecords;
+        IDatabaseInfo dbInfo;
+        List<RecipientInfo> m_AddressRecords;
         BackgroundTaskProgressDialog m_progressDialog;
         bool m_halt;
         Thread m_ContactCreaterThread;
         System.Threading.ThreadStart m_threadProc;
-        List<Act.Outlook.Service.Interfaces.RecipientInfo> m_dupeList;
+        List<RecipientInfo> m_dupeList;
 
         #endregion
         #region PROPERTIES
@@ -41,11 +41,11 @@ namespace RallaRix
         /// <summary>
         /// A list of email addresses that resolved identically in the search, but proved to be different in detail. Indicated a Dupe
         /// </summary>
-        public List<Act.Outlook.Service.Interfaces.RecipientInfo> Dupes { get => m_dupeList;  }
+        public List<RecipientInfo> Dupes { get => m_dupeList;  }
 
         #endregion
         #region CONSTRUCTORS
-        public ProgressControl(List<Act.Outlook.Service.Interfaces.RecipientInfo> records, Act.Outlook.Service.Interfaces.IDatabaseInfo info)
+        public ProgressControl(List<RecipientInfo> records, IDatabaseInfo info)
         {
             m_AddressRecords = records;
             dbInfo = info;
@@ -107,7 +107,7 @@ namespace RallaRix
                 {
                     WebServiceHelper helper = new WebServiceHelper();
                     // Dupes stays null until the worker reaches this point.
-                    m_dupeList = new List<Act.Outlook.Service.Interfaces.RecipientInfo>();
+                    m_dupeList = new List<RecipientInfo>();
 
                     for (int i = 0; i < Count; i++)
                     {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Threading;
 using Microsoft.Win32;
-using Microsoft.CSharp;
-using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 using Act.Outlook.Service.Shared;
 using Act.Outlook.Service.Web;
@@ -26,7 +24,7 @@ namespace RallaRix
         }
 
 
-        #region IWebAddressBook 成员
+        #region IWebAddressBook Members
 
         /// <summary>
         /// hParent is not used, so the dialog has no owner window.
@@ -41,12 +39,12 @@ namespace RallaRix
                     // The thread culture is set before the form is built so its resources load in
                     // the installed language. A failure here is only logged and the dialog still
                     // opens in the current culture.
-                    System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo(resources.GetInstalledCulture());
-                    System.Threading.Thread.CurrentThread.CurrentUICulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                    Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo(resources.GetInstalledCulture());
+                    Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
                 }
-                catch (Exception ex00)
+                catch (Exception cultureException)
                 {
-                    WebServiceHelper.LogException(ex00);
+                    WebServiceHelper.LogException(cultureException);
                 }
                 // Modal and blocking until closed. The form receives the arrays by ref.
                 using (ABConfigWeb formABConfigWeb = new ABConfigWeb(ref databasePaths, ref usernames, ref passwords))

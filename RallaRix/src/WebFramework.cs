@@ -84,10 +84,10 @@ namespace RallaRix
                 {
                     for (int i = 0; i < addressbooks.Count; i++)
                     {
-                        WebDatabaseInfo wi = addressbooks[i] as WebDatabaseInfo;
-                        if (wi.PadFile.Equals(xmlPADFile).Equals(true))
+                        WebDatabaseInfo addressBook = addressbooks[i] as WebDatabaseInfo;
+                        if (addressBook.PadFile.Equals(xmlPADFile))
                         {
-                            databaseInfo = wi;
+                            databaseInfo = addressBook;
                             this.url = databaseInfo.Url;
                             database = databaseInfo.Database;
                             host = databaseInfo.Host;

@@ -64,13 +64,13 @@ namespace RallaRix
         {
             try
             {
-                WebServiceHelper outlookHelper = new WebServiceHelper();
+                WebServiceHelper serviceHelper = new WebServiceHelper();
 
-                list = outlookHelper.GetAddressBookContacts(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName));
+                list = serviceHelper.GetAddressBookContacts(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName));
 
                 index = 0;
                 currentObject = null;
-                if (list.Length.Equals(0))
+                if (list.Length == 0)
                     return;
 
                 currentObject = list[index];
@@ -94,9 +94,9 @@ namespace RallaRix
                 // A logon failure is recognised only when the message text exactly equals this
                 // type name. It is then translated into a user message by the error message
                 // handler.
-                if (exception.Message.Equals("Act.Framework.InvalidLogonException").Equals(true))
+                if (exception.Message.Equals("Act.Framework.InvalidLogonException"))
                 {
-                    lastError = Act.Outlook.Service.Web.WebErrorMessageHandlerService.ErrorMessages.GetMessage(exception.Message);
+                    lastError = WebErrorMessageHandlerService.ErrorMessages.GetMessage(exception.Message);
                 }
                 else if (exception.Message.ToLower().Contains("<html>") && exception.Message.ToLower().Contains("</html>"))
                 {
@@ -104,7 +104,7 @@ namespace RallaRix
                 }
                 else
                 {
-                    lastError = exception.Message.ToString();
+                    lastError = exception.Message;
                 }
 
                 System.Windows.Forms.MessageBox.Show(lastError, Resources.Strings.ACTShortName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -117,9 +117,9 @@ namespace RallaRix
         /// </summary>
         void IActContactManager.QueryContaining(string target)
         {
-            WebServiceHelper outlookHelper = new WebServiceHelper();
+            WebServiceHelper serviceHelper = new WebServiceHelper();
             
-            list = outlookHelper.QueryContaining(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName), target);
+            list = serviceHelper.QueryContaining(new WebDatabaseInfo(this.host, this.database, this.username, this.password, this.defaultDatabase, this.url, this.virtualName), target);
         }
 
         string IActContactManager.Name
@@ -173,7 +173,7 @@ namespace RallaRix
         {
             // True when there is no list, the list is empty, or index has moved past the end. With
             // 3 contacts, a failed Next leaves index at 3 and this returns true.
-            get { return (list == null) ? true : (index >= list.Length || list.Length == 0) ? true : false; }
+            get { return list == null || index >= list.Length || list.Length == 0; }
         }
 
         string IActContactManager.LastError
@@ -209,7 +209,7 @@ namespace RallaRix
             }
             catch (System.Exception exception)
             {
-                lastError = exception.Message.ToString();
+                lastError = exception.Message;
             }
 
             return false;
@@ -269,7 +269,7 @@ namespace RallaRix
 					value = currentObject.EmailAddressList[emailFieldIndex];
 
 				// An out-of-range index or a null entry both come back as an empty string.
-				return string.IsNullOrEmpty(value) ? System.String.Empty : value;
+				return string.IsNullOrEmpty(value) ? string.Empty : value;
 			}
 		}
 

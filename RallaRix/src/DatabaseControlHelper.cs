@@ -40,9 +40,9 @@ namespace RallaRix
                 int selectedAddressBook = 0;
                 // The key's default value holds the number of the selected entry; when it is
                 // absent, 0 is returned and no entry is marked selected.
-                object key = parentKey.GetValue(string.Empty, 0);
-                if (key != null && key.ToString() != string.Empty)
-                    selectedAddressBook = (int)key;
+                object selectedValue = parentKey.GetValue(string.Empty, 0);
+                if (selectedValue != null && selectedValue.ToString() != string.Empty)
+                    selectedAddressBook = (int)selectedValue;
 
                 // Entries are subkeys named "1" to "3", so at most three address books are
                 // offered.
@@ -148,8 +148,8 @@ namespace RallaRix
                     int selectedAddressBook = 0;
                     using (RegistryKey parentKey = key.OpenSubKey(@"Software\Act\DRADEVANOutlookAddressBooks"))
                     {
-                        object obj = parentKey.GetValue(string.Empty, 0);
-                        if (obj != null && obj.ToString() != string.Empty) selectedAddressBook = (int)obj;
+                        object selectedValue = parentKey.GetValue(string.Empty, 0);
+                        if (selectedValue != null && selectedValue.ToString() != string.Empty) selectedAddressBook = (int)selectedValue;
 
                         for (int i = 1; i < 4; i++)
                         {
@@ -193,11 +193,11 @@ namespace RallaRix
         private static IDatabaseInfo CheckConfiguredDatabaseInfoAgainstAddressbook(
             IDatabaseInfo configuredDatabase)
         {
-            IOutlookAddressBookService obs = (IOutlookAddressBookService)Services.GetServiceProvider()
+            IOutlookAddressBookService addressBookService = (IOutlookAddressBookService)Services.GetServiceProvider()
                 .GetService(typeof(IOutlookAddressBookService));
-            List<IDatabaseInfo> bookList = obs.AddressBooks;
+            List<IDatabaseInfo> bookList = addressBookService.AddressBooks;
             int bookCount = bookList.Count;
-            if (bookCount.Equals(0))
+            if (bookCount == 0)
                 return null;
 
             IEnumerator enumerator = bookList.GetEnumerator();
@@ -216,7 +216,7 @@ namespace RallaRix
                     return addressbook;
             }
 
-            return obs.FirstAddressBook;
+            return addressBookService.FirstAddressBook;
         }
 
         #endregion

@@ -63,14 +63,14 @@ namespace RallaRix
                 this._body = body;
                 this.url = url;
 
-                if (url.Length.Equals(0))
+                if (url.Length == 0)
                 {
                     url = defaultURL;
                 }
 
                 this.virtualName = virtualFolderName;
 
-                if (virtualName.Length.Equals(0))
+                if (virtualName.Length == 0)
                 {
                     virtualName = defaultVirtual;
                 }
@@ -138,7 +138,7 @@ namespace RallaRix
         {
             try
             {
-                isLoggedIn = status.ToLower() == "true" ? true : false;
+                isLoggedIn = status.ToLower() == "true";
 
                 if(!isLoggedIn)
                     Close();
