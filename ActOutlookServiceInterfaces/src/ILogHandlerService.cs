@@ -10,7 +10,7 @@ namespace Act.Outlook.Service.Interfaces
 	public delegate void LogServiceEventHandler(ILogHandlerServiceEntry entryItem);
 	public interface ILogHandlerService
 	{
-		void InitizlizeLog();
+		void InitializeLog();
 		void RemoveEntry(IEmailHistoryInfo historyInfo, string xmlFileName);
 		/// <summary>
 		/// Removes entries older than purgeBefore, raising PurgeStart and PurgeComplete.
