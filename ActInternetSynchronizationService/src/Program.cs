@@ -24,8 +24,8 @@ namespace Act.Internet.Synchronization.Service.UI
             {
                 // Any startup failure is shown as two message boxes, message then stack trace, and
                 // the process then ends.
-                System.Windows.Forms.MessageBox.Show(e.Message);
-                System.Windows.Forms.MessageBox.Show(e.StackTrace);
+                MessageBox.Show(e.Message);
+                MessageBox.Show(e.StackTrace);
             }
         }
     }

@@ -18,7 +18,7 @@ namespace Act.Internet.Synchronization.Service.UI
             UpdateHandler.UpdateDialogText = Resources.UpdateDialogText;
         }
 
-        private string SYNCSERVERCONFIGFILE = string.Empty;
+        private string syncServerConfigFile = string.Empty;
 
         public override string SyncServerConfigFile
         {
@@ -28,28 +28,28 @@ namespace Act.Internet.Synchronization.Service.UI
                 {
                     // A missing app setting keeps the value already held, so a path read earlier
                     // is reused; any read failure clears it and falls back to the default.
-                    SYNCSERVERCONFIGFILE = (ConfigurationManager.AppSettings["SyncServerConfigFile"] != null) ? ConfigurationManager.AppSettings["SyncServerConfigFile"] : SYNCSERVERCONFIGFILE;
+                    syncServerConfigFile = (ConfigurationManager.AppSettings["SyncServerConfigFile"] != null) ? ConfigurationManager.AppSettings["SyncServerConfigFile"] : syncServerConfigFile;
                 }
                 catch (Exception)
                 {
-                    SYNCSERVERCONFIGFILE = string.Empty;
+                    syncServerConfigFile = string.Empty;
                 }
 
                 // Returns the shared default under CommonApplicationData when no path is set or
                 // the set file does not exist.
-                if (SYNCSERVERCONFIGFILE == string.Empty)
+                if (syncServerConfigFile == string.Empty)
                 {
-                    return System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Act\ACT Data\syncConfigFile.xml";
+                    return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Act\ACT Data\syncConfigFile.xml";
                 }
                 else
                 {
                     if (CheckConfigFilePath())
                     {
-                        return SYNCSERVERCONFIGFILE;
+                        return syncServerConfigFile;
                     }
                     else
                     {
-                        return System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + @"\Act\ACT Data\syncConfigFile.xml";
+                        return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Act\ACT Data\syncConfigFile.xml";
                     }
                 }
             }
@@ -63,8 +63,8 @@ namespace Act.Internet.Synchronization.Service.UI
         {
             try
             {
-                FileInfo dI = new FileInfo(Path.GetFullPath(SYNCSERVERCONFIGFILE));
-                if (dI.Exists)
+                FileInfo fileInfo = new FileInfo(Path.GetFullPath(syncServerConfigFile));
+                if (fileInfo.Exists)
                 {
                     return true;
                 }
