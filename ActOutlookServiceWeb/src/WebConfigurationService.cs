@@ -136,12 +136,12 @@ namespace Act.Outlook.Service.Web
             List<IDatabaseInfo> addressbooks = abService.AddressBooks;
             WebDatabaseInfo configuredDatabase = (WebDatabaseInfo)configuredDatabaseIn;
             int count = addressbooks.Count;
-            if (count.Equals(0))
+            if (count == 0)
                 return null;
 
             WebDatabaseInfo di;
 
-            System.Collections.IEnumerator enumerator = (System.Collections.IEnumerator)addressbooks.GetEnumerator();
+            System.Collections.IEnumerator enumerator = addressbooks.GetEnumerator();
 
             while (enumerator.MoveNext())
             {
@@ -165,14 +165,14 @@ namespace Act.Outlook.Service.Web
                 string cdbPass = configuredDatabase.Password == null ? string.Empty : configuredDatabase.Password;
                 string cdbUrl = configuredDatabase.Url == null ? string.Empty : configuredDatabase.Url.ToLower();
 
-                // precendence #1- host, db, user, url
+                // precedence #1- host, db, user, url
                 if (DIhost.Equals(cdbHost) && DIdb.Equals(cdbName) && DIuser.Equals(cdbUser) && DIurl.Equals(cdbUrl))
                 {
                     this.Database = di;
                     return di;
                 }
 
-                // precendence #2- get new URL from an create datasource list
+                // precedence #2- get new URL from an create datasource list
                 if (DIhost.Equals(cdbHost) && DIdb.Equals(cdbName) && DIuser.Equals(cdbUser) && DIpass.Equals(cdbPass) && cdbUrl.Equals(string.Empty) && !DIurl.Equals(string.Empty))                    
                 {
                     this.Database = di;
@@ -180,7 +180,7 @@ namespace Act.Outlook.Service.Web
                 }
             }
 
-            // It doesn't mather, it was probably that the user really didn't configure a datasource yet, or the person
+            // It doesn't matter, it was probably that the user really didn't configure a datasource yet, or the person
             // messed with the Registry and doesn't deserve application.
             this.Database = abService.FirstAddressBook;
             return abService.FirstAddressBook;
@@ -205,7 +205,7 @@ namespace Act.Outlook.Service.Web
                         catch (Exception ex)
                         {
                             string logError = ex.Message;
-                            if (IsDebug.Equals(true))
+                            if (IsDebug)
                             {
                                 logError = ex.ToString();
                             }

@@ -68,7 +68,7 @@ namespace Act.Outlook.Service.Web
         /// <summary>
         /// Gets virtual name.
         /// </summary>
-        public string VirutalName
+        public string VirtualName
         {
             get { return virtualName; }
         }

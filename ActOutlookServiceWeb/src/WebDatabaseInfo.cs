@@ -11,7 +11,7 @@ namespace Act.Outlook.Service.Web
     {
         private bool defaultDatabase;
         private string databaseHost = string.Empty, databaseName = string.Empty, userName = string.Empty, password = string.Empty;
-        private string db_apiurl = string.Empty;
+        private string dbApiUrl = string.Empty;
         private string url = string.Empty, virtualName = string.Empty;
         private string padFile = string.Empty;
 
@@ -117,8 +117,8 @@ namespace Act.Outlook.Service.Web
         /// </summary>
         public string DBAPIURL
         {
-            get { return db_apiurl; }
-            set { db_apiurl = value; }
+            get { return dbApiUrl; }
+            set { dbApiUrl = value; }
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Act.Outlook.Service.Web
             }
             else
             {
-                return string.Format(strings.WebDBInfoFormat, Url, Database); ;
+                return string.Format(strings.WebDBInfoFormat, Url, Database);
             }
         }
 
@@ -164,28 +164,28 @@ namespace Act.Outlook.Service.Web
             {
                 return false;
             }
-            bool flag = false;
+            bool equal = false;
 
-            string dif1 = (this.Host == null) ? string.Empty : this.Host.ToLower();
-            string dif2 = (this.Database == null) ? string.Empty : this.Database.ToLower();
-            string dif3 = (this.UserName == null) ? string.Empty : this.UserName.Trim().ToLower();
-            string dif4 = (this.Password == null) ? string.Empty : this.Password;
-            string dif5 = (this.Url == null) ? string.Empty : this.Url.ToLower();
-            string dif6 = (this.VirtualFolderName == null)? string.Empty : this.VirtualFolderName.ToLower();
+            string thisHost = (this.Host == null) ? string.Empty : this.Host.ToLower();
+            string thisDatabase = (this.Database == null) ? string.Empty : this.Database.ToLower();
+            string thisUserName = (this.UserName == null) ? string.Empty : this.UserName.Trim().ToLower();
+            string thisPassword = (this.Password == null) ? string.Empty : this.Password;
+            string thisUrl = (this.Url == null) ? string.Empty : this.Url.ToLower();
+            string thisVirtualFolder = (this.VirtualFolderName == null)? string.Empty : this.VirtualFolderName.ToLower();
 
-            string ret1 = (instance.Host == null) ? string.Empty : instance.Host.ToLower();
-            string ret2 = (instance.Database == null) ? string.Empty : instance.Database.ToLower();
-            string ret3 = (instance.UserName == null)? string.Empty : instance.UserName.Trim().ToLower();
-            string ret4 = (instance.Password == null) ? string.Empty : instance.Password;
-            string ret5 = (instance.Url == null) ? string.Empty : instance.Url.ToLower();
-            string ret6 = (instance.VirtualFolderName == null) ? string.Empty : instance.VirtualFolderName.ToLower();
+            string otherHost = (instance.Host == null) ? string.Empty : instance.Host.ToLower();
+            string otherDatabase = (instance.Database == null) ? string.Empty : instance.Database.ToLower();
+            string otherUserName = (instance.UserName == null)? string.Empty : instance.UserName.Trim().ToLower();
+            string otherPassword = (instance.Password == null) ? string.Empty : instance.Password;
+            string otherUrl = (instance.Url == null) ? string.Empty : instance.Url.ToLower();
+            string otherVirtualFolder = (instance.VirtualFolderName == null) ? string.Empty : instance.VirtualFolderName.ToLower();
 
             // logic condenses a few checking, had to write this a few times
-            if (dif1.Equals(ret1) && dif2.Equals(ret2) && dif3.Equals(ret3) && dif4.Equals(ret4) && dif5.Equals(ret5) && dif6.Equals(ret6))
+            if (thisHost.Equals(otherHost) && thisDatabase.Equals(otherDatabase) && thisUserName.Equals(otherUserName) && thisPassword.Equals(otherPassword) && thisUrl.Equals(otherUrl) && thisVirtualFolder.Equals(otherVirtualFolder))
             {
-                flag = true;
+                equal = true;
             }
-            return flag;
+            return equal;
         }
 
         /// <summary>

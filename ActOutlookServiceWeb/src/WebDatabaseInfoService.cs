@@ -59,18 +59,18 @@ namespace Act.Outlook.Service.Web
                     databaseInfoNameValuePairs.Add(VIRTUAL, ((WebDatabaseInfo)config.Database).VirtualFolderName);
                 }
             }
-            bool defautl = false;
+            bool defaultDatabase = false;
             if (databaseInfoNameValuePairs.ContainsKey(DEFAULTDATABASE))
             {
-                if (!bool.TryParse(databaseInfoNameValuePairs[DEFAULTDATABASE], out defautl))
-                    defautl = false;
+                if (!bool.TryParse(databaseInfoNameValuePairs[DEFAULTDATABASE], out defaultDatabase))
+                    defaultDatabase = false;
             }
             return new WebDatabaseInfo(
                 databaseInfoNameValuePairs[HOST],
                 databaseInfoNameValuePairs[DATABASE],
                 databaseInfoNameValuePairs[USERNAME],
                 databaseInfoNameValuePairs[PASSWORD],
-                defautl,
+                defaultDatabase,
                 databaseInfoNameValuePairs[URL],
                 databaseInfoNameValuePairs[VIRTUAL]
                 );

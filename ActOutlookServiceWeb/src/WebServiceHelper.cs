@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Sql;
-using System.Data.SqlClient;
-using System.Net.Mime;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Act.Outlook.Service.Interfaces;
@@ -95,7 +91,7 @@ namespace Act.Outlook.Service.Web
         {
             if (url.EndsWith("/"))
                 url = url.Substring(0, url.Length - 1);
-            if (url.StartsWith("http").Equals(false))
+            if (!url.StartsWith("http"))
                 url = "http://" + url;
             service.Url = url + "/DRADEVANOutlookSrvc/DRADEVANHistoryService.asmx";
         }
@@ -104,16 +100,16 @@ namespace Act.Outlook.Service.Web
         /// Calls the web service
         /// </summary>
         /// <param name="request">CreateContactRequest object.</param>
-        /// <param name="idi">Web database information.</param>
+        /// <param name="info">Web database information.</param>
         /// <param name="useDupeCheckPref">use dupe check pref</param>
         /// <returns></returns>
-        public Guid CreateContact(ref CreateContactRequest request, IDatabaseInfo idi, bool useDupeCheckPref)
+        public Guid CreateContact(ref CreateContactRequest request, IDatabaseInfo info, bool useDupeCheckPref)
         {
             Guid agentId = Guid.Empty;
 
             try
             {
-                WebDatabaseInfo databaseInfo = GetWebDBInfo(idi);
+                WebDatabaseInfo databaseInfo = GetWebDBInfo(info);
 
                 agentId = CreateContact(ref request, databaseInfo, useDupeCheckPref);
             }
@@ -151,16 +147,16 @@ namespace Act.Outlook.Service.Web
             return agentId;
         }
 
-        public static void LogException(Exception se)
+        public static void LogException(Exception exception)
         {
-            new WebServiceHelper().LogException(se, true);
+            new WebServiceHelper().LogException(exception, true);
         }
 
         /// <summary>
         /// Logs exception.
         /// </summary>
-        /// <param name="se">Exception.</param>
-        private void LogException(Exception se, bool showMessageBox)
+        /// <param name="exception">Exception.</param>
+        private void LogException(Exception exception, bool showMessageBox)
         {
             ILoggingService logService = services.GetService(typeof(ILoggingService)) as ILoggingService;
             if (logService != null)
@@ -170,10 +166,10 @@ namespace Act.Outlook.Service.Web
                 { config = services.GetService(typeof(IConfigurationService)) as IConfigDebug; }
                 catch { }
 
-                string message = se.Message;
-                if (config != null && config.IsDebug.Equals(true))
+                string message = exception.Message;
+                if (config != null && config.IsDebug)
                 {
-                    message = se.ToString();
+                    message = exception.ToString();
                 }
                 else
                 {
@@ -185,7 +181,7 @@ namespace Act.Outlook.Service.Web
 
                 try
                 {
-                    logService.LogMessage(new LogInfo(message, se.Source, System.Diagnostics.EventLogEntryType.Error));
+                    logService.LogMessage(new LogInfo(message, exception.Source, System.Diagnostics.EventLogEntryType.Error));
                 }
                 catch { }
             }
@@ -221,7 +217,7 @@ namespace Act.Outlook.Service.Web
                 for (int i = 0; i < addressBooks.Count; ++i)
                 {
                     WebDatabaseInfo item = (WebDatabaseInfo)addressBooks[i];
-                    if (item.Database.Equals(databaseInfo.Database).Equals(true))
+                    if (item.Database.Equals(databaseInfo.Database))
                     {
                         info = item;
                         break;
@@ -246,7 +242,7 @@ namespace Act.Outlook.Service.Web
             {
                 DRADEVANHistoryService service = GetWebService(databaseInfo);
                 SelectContactsDialog dlg = new SelectContactsDialog(services, service, databaseInfo, selectedContacts, createNewContact);
-                if (dlg.ShowDialog(parent).Equals(DialogResult.OK))
+                if (dlg.ShowDialog(parent) == DialogResult.OK)
                 {
                     item = dlg.SelectedDatabaseItem;
                     makePrivate = dlg.PrivateHistory;

@@ -35,7 +35,7 @@ namespace Act.Outlook.Service.Web
             {
                 try
                 {
-                    Stream imageStream = typeof(WebBrandedImagesService).Module.Assembly.
+                    Stream imageStream = typeof(WebBrandedImagesService).Assembly.
                         GetManifestResourceStream(THIS_NAMESPACE + iconName.ToLower());
 
                     if (imageStream == null)
@@ -71,7 +71,7 @@ namespace Act.Outlook.Service.Web
 
                 if (imageName.ToLower().EndsWith(ICON_FILE_EXTENSION))
                 {
-                    Stream imageStream = typeof(WebBrandedImagesService).Module.Assembly.GetManifestResourceStream(THIS_NAMESPACE + imageName.ToLower());
+                    Stream imageStream = typeof(WebBrandedImagesService).Assembly.GetManifestResourceStream(THIS_NAMESPACE + imageName.ToLower());
 
                     if (imageStream == null)
                         throw new Exception(string.Format(strings.InvalidIconFile, imageName));
