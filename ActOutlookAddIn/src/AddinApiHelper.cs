@@ -53,14 +53,14 @@ namespace ActOutlookAddIn
         #region Constructor
 
         /// <summary>
-        /// Order matters: the service must be registered before Initalize and Startup run, so
+        /// Order matters: the service must be registered before Initialize and Startup run, so
         /// anything they resolve from the container finds this instance.
         /// </summary>
         public AddinAPIHelper()
         {
             Services.ActDatabaseService container = new Services.ActDatabaseService();
             Services.ServiceContainer.Current.RegisterInstance<Services.IActDatabaseService>(container);
-            container.Initalize();
+            container.Initialize();
             Services.ServiceContainer.Startup();
         }
 

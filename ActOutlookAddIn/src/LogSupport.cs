@@ -30,16 +30,16 @@ namespace ActOutlookAddIn
         /// </summary>
         public void LogError(Exception exception, [CallerMemberName] string method = "")
         {
-            if (exception is Act.WebAPI.Exceptions.WebApiException ex)
+            if (exception is WebApiException ex)
             {
                 _log.WriteDebug(LogSource, $"{method} * WebApiException: {ex.StatusCode} {ex.Message}");
             }
-            else if (exception is System.Runtime.InteropServices.COMException)
+            else if (exception is COMException)
             {
                 COMException comException = exception as COMException;
                 _log.WriteDebug(LogSource, $"{method} * COMException: {comException.ErrorCode} {comException.Message}");
             }
-            else if (exception is System.Threading.Tasks.TaskCanceledException ex1)
+            else if (exception is TaskCanceledException)
             {
                 _log.WriteDebug(LogSource, $"{method} @ TaskCanceledException: No Token (Task Cancelled)");
             }

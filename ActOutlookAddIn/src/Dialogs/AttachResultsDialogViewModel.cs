@@ -48,7 +48,7 @@ namespace ActOutlookAddIn.Dialogs
         {
             _database = database;
             OkCommand = new CommandBase(CanOk, DoOk);
-            AttachToNewContactCommand = new CommandBase(CanManage, DoManage);
+            AttachToNewContactCommand = new CommandBase(CanAttachToNew, DoAttachToNew);
             AttachToDifferentContactCommand = new CommandBase(CanAttachToDiff, DoAttachToDiff);
             ExistingContacts = new BindingList<Contact>();
             UnmatchedContacts = new BindingList<Contact>();
@@ -86,7 +86,7 @@ namespace ActOutlookAddIn.Dialogs
                         // This removes the selected unmatched entry, not the picked contact,
                         // because the picked contact is a different record.
                         UnmatchedContacts.Remove(SelectedUnmatched);
-                        // While nothing is selected, CanManage and CanAttachToDiff return false,
+                        // While nothing is selected, CanAttachToNew and CanAttachToDiff return false,
                         // so both attach commands stay disabled until another unmatched contact is
                         // chosen.
                         SelectedUnmatched = null;
@@ -120,7 +120,7 @@ namespace ActOutlookAddIn.Dialogs
         /// Opens the new-contact form seeded with the selected unmatched contact. It saves the new
         /// contact, then attaches the message history to it.
         /// </summary>
-        private async void DoManage(object obj)
+        private async void DoAttachToNew(object obj)
         {
             var newDlg = new NewContact(_selectedUnmatched) { Topmost = true };
             var args = new GetParentWindowArgs();
@@ -159,7 +159,7 @@ namespace ActOutlookAddIn.Dialogs
             }
         }
 
-        private bool CanManage(object arg)
+        private bool CanAttachToNew(object arg)
         {
             return SelectedUnmatched != null;
         }

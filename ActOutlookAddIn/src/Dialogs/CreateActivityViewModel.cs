@@ -36,9 +36,6 @@ namespace ActOutlookAddIn.Dialogs
         private ActivityAlertRange _selectedAlarm;
         private ActivityType _selectedType;
         private readonly Func<Window> _ownerDialogCallback;
-        private readonly TimeItem _selectedEndTime;
-        private readonly TimeItem _selectedStartTime;
-        private string _selectedEndDateText;
         
         public DateTime? StartDate
         {
@@ -56,7 +53,7 @@ namespace ActOutlookAddIn.Dialogs
         /// Compares times by their slot index, so StartTimes and EndTimes must list the same slots
         /// in the same order; both come from TimeItem.GetTimes.
         /// </summary>
-        private void OnDateChange(SelectedDateChanged startDate)
+        private void OnDateChange(SelectedDateChanged changed)
         {
             // Nested calls return here, but their setters still raise PropertyChanged, so the view
             // receives every adjusted value.
@@ -69,7 +66,7 @@ namespace ActOutlookAddIn.Dialogs
             if (StartTime != null) { startIndex = StartTimes.IndexOf(StartTime); }
             if (EndTime != null) { endIndex = EndTimes.IndexOf(EndTime); }
 
-            switch (startDate)
+            switch (changed)
             {
                 case SelectedDateChanged.StartDate:
                         // Adjust endDate so it is not earlier than 'startDate'
@@ -467,23 +464,20 @@ namespace ActOutlookAddIn.Dialogs
         /// </summary>
         public void SetTimeRange(DateTime startDateTime, DateTime endDateTime)
         {
-            DateTime startDate = startDateTime;
-            DateTime endDate = endDateTime;
-
-            StartDate = startDate.Date;
-            int startData = startDate.Hour * 2;
-            if (startDate.Minute == 0 || startDate.Minute == 30)
+            StartDate = startDateTime.Date;
+            int startSlot = startDateTime.Hour * 2;
+            if (startDateTime.Minute == 0 || startDateTime.Minute == 30)
             {
                 // Minute is 0 or 30 here, so the offset is 0 or 1.
-                int value = (startDate.Minute > 29) ? 1 : 0;
-                StartTime = StartTimes[startData + value];
+                int value = (startDateTime.Minute > 29) ? 1 : 0;
+                StartTime = StartTimes[startSlot + value];
             }
 
-            int endData = endDate.Hour * 2;
-            if (endDate.Minute == 0 || endDate.Minute == 30)
+            int endSlot = endDateTime.Hour * 2;
+            if (endDateTime.Minute == 0 || endDateTime.Minute == 30)
             {
-                int value = (endDate.Minute > 29) ? 1 : 0;
-                EndTime = EndTimes[endData + value];
+                int value = (endDateTime.Minute > 29) ? 1 : 0;
+                EndTime = EndTimes[endSlot + value];
             }
 
         }

@@ -14,7 +14,7 @@ namespace ActOutlookAddIn.Services
         ActDatabase ActiveDatabase { get; }
         TaskScheduler Scheduler { get; set; }
         Dispatcher Dispatcher { get; set; }
-        void Initalize();
+        void Initialize();
         Task<bool> SetActive(string name);
     }
 
@@ -32,7 +32,7 @@ namespace ActOutlookAddIn.Services
         public Dispatcher Dispatcher { get; set; }
 
         /// <summary>Reads the configured databases; the primary one starts active.</summary>
-        public void Initalize()
+        public void Initialize()
         {
             var configuration = AddinAPIHelper.ApiConfiguration ?? ActDatabaseConfiguration.Load();
             AddinAPIHelper.ApiConfiguration = configuration;
