@@ -7,7 +7,7 @@
 //   query TEXT                Contacts.QueryContaining
 //   create NAME=ADDRESS ...   ProgressControl.Run for the recipients, then the dupes dialog
 //   logoff                    IActFramework.LogOff
-//   library                   the web history service library (006) as its callers use it
+//   library                   the web history service library (ActOutlookServiceWeb) as its callers use it
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Host example: the mail client and its add-in runtime for the add-in (001). It installs the
+// Host example: the mail client and its add-in runtime for the add-in (ActOutlookAddIn). It installs the
 // database configuration named on the command line where the add-in reads it, loads the mailbox
 // into the client's stand-in, creates ThisAddIn and raises Startup as the runtime does, then does
 // what a user of the client does, step by step, and prints what the databases hold.

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace ActTests
 {
-    /// <summary>The address-book COM objects of 003 as the native provider calls them.</summary>
+    /// <summary>The address-book COM objects of RallaRix as the native provider calls them.</summary>
     public class AddressBookTests : WebServiceFixture
     {
         private static string Pad(string database) => "/books/" + database + ".pad";

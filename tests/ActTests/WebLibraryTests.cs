@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ActTests
 {
-    /// <summary>The web history service library (006) through the process's service provider.</summary>
+    /// <summary>The web history service library (ActOutlookServiceWeb) through the process's service provider.</summary>
     public class WebLibraryTests : WebServiceFixture
     {
         private static T Service<T>() => (T)Services.GetServiceProvider().GetService(typeof(T));
