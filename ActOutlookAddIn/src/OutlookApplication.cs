@@ -398,14 +398,7 @@ namespace ActOutlookAddIn
 
                 var mailData = new MailItemData(newMailItem);
                 _log.LogDebug($"OutlookApplication_NewMailEx: {mailData.ReceivedTime} {mailData.Subject}, {mailData.Originator.EmailAddress}");
-                // History is written on a thread-pool task so the mail event returns at once; its
-                // continuation disposes the mail data and logs a failure.
-                Task.Run(() => AddReceivedEmailToHistory(mailData)).ContinueWith(t =>
-                {
-                    ((IDisposable)mailData).Dispose();
-                    if (t.IsFaulted)
-                        _log.LogError(t.Exception, "OutlookApplication_NewMailEx");
-                });
+                AddReceivedEmailToHistoryInBackground(mailData, "OutlookApplication_NewMailEx");
 
                 _log.LogDebug($"<<OutlookApplication_NewMailEx({m_Application.GetHashCode()})");
             }
@@ -451,7 +444,7 @@ namespace ActOutlookAddIn
                         return;
                     }
 
-                    Task.Run(() => AddReceivedEmailToHistory(mailData));
+                    AddReceivedEmailToHistoryInBackground(mailData, "OutlookItems_ItemAdd");
                     return;
                 }
                 else if (item is Outlook.AppointmentItem insertedAppointment)
@@ -615,6 +608,20 @@ namespace ActOutlookAddIn
             // The dialog result is discarded; the view model does the work through its own actions
             // and close request.
             dialog.ShowDialog().GetValueOrDefault();
+        }
+
+        /// <summary>
+        /// History is written on a thread-pool task so the mail event returns at once; its
+        /// continuation disposes the mail data and logs a failure under the handler's name.
+        /// </summary>
+        private void AddReceivedEmailToHistoryInBackground(MailItemData mailData, string handlerName)
+        {
+            Task.Run(() => AddReceivedEmailToHistory(mailData)).ContinueWith(t =>
+            {
+                ((IDisposable)mailData).Dispose();
+                if (t.IsFaulted)
+                    _log.LogError(t.Exception, handlerName);
+            });
         }
 
         private async Task<bool> AddReceivedEmailToHistory(MailItemData mailItemData)
