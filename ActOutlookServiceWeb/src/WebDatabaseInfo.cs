@@ -142,14 +142,7 @@ namespace Act.Outlook.Service.Web
         /// <returns>Display information.</returns>
         public override string ToString()
         {
-            if (DefaultDatabase)
-            {
-                return string.Format(strings.WebDBInfoFormatDefault, Url, Database);
-            }
-            else
-            {
-                return string.Format(strings.WebDBInfoFormat, Url, Database);
-            }
+            return AltToString();
         }
 
         /// <summary>
